@@ -1,0 +1,726 @@
+using Microsoft.DirectX.Direct3D;
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Drawing.Text;
+using System.Windows.Forms;
+
+	public class ContexMenus
+	{
+		private Device device;
+		private Bitmap back;
+		private Bitmap fontbitmap;
+		public Point location;
+		private Size size;
+		public int len;
+		private int selected;
+		private bool show = false;
+		internal bool dragshow = false;
+		private string[] menus;
+		private Material backMater;
+		public Texture backImage;
+		public Texture fontImage;
+		public Color backColor;
+		public Color fontColor;
+		public Color focuColor;
+		public int grassColor = 120;
+		private GraphicsClass grc;
+		private VertexBuffer vertexBuffer;
+		private VertexBuffer meshBuffer;
+		private VertexBuffer dragBuffer;
+		private bool bSupportsAlphaBlend = false;
+		private Font font;
+
+		public void setMenuStrings(Size per, Color c, string[] text)
+		{
+			// Rows are drawn into a fixed 256x256 ARGB bitmap that later covers the whole menu
+			// quad. Only rows whose top falls inside 256 pixels appear.
+			this.fontbitmap = new Bitmap(256, 256, PixelFormat.Format32bppArgb);
+			Graphics graphics = Graphics.FromImage(this.fontbitmap);
+			graphics.SmoothingMode = SmoothingMode.AntiAlias;
+			graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
+			graphics.TextContrast = 0;
+			int num = text.Length;
+			int x = 20;
+			int num2 = 2;
+			int num3 = 6;
+			for (int i = 0; i < num; i++)
+			{
+				// Row i is drawn at y = 6*i + i*per.Height + 2. With Height 20, row 2 sits at y =
+				// 54. Hit testing in showMenu uses plain Height-sized rows, with no 6-pixel gap.
+				graphics.DrawString(text[i], this.font, new SolidBrush(c), (float)x, (float)(num3 * i + i * per.Height + num2), StringFormat.GenericTypographic);
+			}
+			// A new texture is created on every call. The bitmap must be fully drawn before this
+			// point, because the texture is a snapshot of it.
+			this.fontImage = Texture.FromBitmap(this.device, this.fontbitmap, Usage.None, Pool.Managed);
+		}
+
+		internal void LoadTexture(string path)
+		{
+			try
+			{
+				// The extension check is case-sensitive. Only lower-case .jpg, .jpeg and .bmp
+				// paths get the alpha mask. Any other file is loaded as is and keeps its own
+				// alpha.
+				if (path.EndsWith(".jpg") || path.EndsWith(".jpeg") || path.EndsWith(".bmp"))
+				{
+					Bitmap bitmap = new Bitmap(path);
+					this.back = new Bitmap(256, 256, PixelFormat.Format32bppArgb);
+					int width = this.back.Width;
+					Graphics graphics = Graphics.FromImage(this.back);
+					// The source is scaled to fill the whole square, so its aspect ratio is not
+					// kept.
+					graphics.DrawImage(bitmap, new Rectangle(0, 0, width, width), new Rectangle(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);
+					// This mask keeps RGB untouched and ANDs alpha bitwise with grassColor, rather
+					// than scaling it. Opaque 255 & 120 gives 120, but 200 & 120 gives 72.
+					int num = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
+					int num2 = 0;
+					for (int i = 0; i < width; i += 1)
+					{
+						for (int j = 0; j < width; j += 1)
+						{
+							num2 = this.back.GetPixel(i, j).ToArgb();
+							num2 &= num;
+							this.back.SetPixel(i, j, Color.FromArgb(num2));
+						}
+					}
+					this.backImage = Texture.FromBitmap(this.device, this.back, Usage.None, Pool.Managed);
+				}
+				else
+				{
+					this.backImage = TextureLoader.FromFile(this.device, path);
+				}
+			}
+			catch (Exception)
+			{
+				string text = "错误";
+			}
+		}
+
+		internal Color ColorValue
+		{
+			get
+			{
+				return this.backColor;
+			}
+			set
+			{
+				// The alpha is always forced to 120, whatever alpha the caller passed.
+				Color color = value;
+				this.backColor = Color.FromArgb(120, color);
+			}
+		}
+
+		/// <summary>
+		/// A null array is ignored, so the previous entries, len and text texture stay in place.
+		/// </summary>
+		internal void setMenu(string[] menus)
+		{
+			if (menus != null)
+			{
+				this.len = menus.Length;
+				this.setMenuStrings(this.size, this.fontColor, menus);
+				this.menus = menus;
+			}
+		}
+
+		/// <summary>
+		/// The bu parameter selects the action. Left picks and closes the menu. Right opens it at
+		/// the cursor, or moves it there if it is already open. Any other value, such as None on a
+		/// plain move, updates the hover highlight. The method returns the picked entry, or null.
+		/// </summary>
+		internal string showMenu(MouseButtons bu, int x0, int y0, int maxX, int maxY)
+		{
+			string result = null;
+			if (this.device != null)
+			{
+				int num = x0 - this.location.X;
+				int num2 = y0 - this.location.Y;
+				if (this.show)
+				{
+					if (bu == MouseButtons.Left)
+					{
+						// The bounds are strict, so a click exactly on the left or top edge counts
+						// as outside. An outside left click still closes the menu and returns
+						// null.
+						if (num > 0 && num < this.size.Width && num2 > 0 && num2 < this.size.Height * this.len)
+						{
+							// The row is the offset divided by the row height. With Height 20, an
+							// offset of 45 gives row 2.
+							int num3 = num2 / this.size.Height;
+							result = this.menus[num3];
+						}
+						this.show = false;
+						this.selected = -1;
+					}
+					else if (bu == MouseButtons.Right)
+					{
+						this.selected = -1;
+						// The menu is shifted so it ends at maxX or maxY instead of crossing it.
+						// With maxX 800, width 150 and x0 700, X becomes 650. If the menu is
+						// larger than the window, the result goes negative.
+						if (this.size.Width + x0 < maxX)
+						{
+							this.location.X = x0;
+						}
+						else
+						{
+							this.location.X = maxX - this.size.Width;
+						}
+						if (this.size.Height * this.len + y0 < maxY)
+						{
+							this.location.Y = y0;
+						}
+						else
+						{
+							this.location.Y = maxY - this.size.Height * this.len;
+						}
+						GraphicsStream graphicsStream = this.meshBuffer.Lock(0, 0, LockFlags.None);
+						// The menu is two screen-space triangles (Transformed, Rhw 1) with UV
+						// 0..1, so the whole texture maps onto the menu rectangle.
+						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
+						// Re-opening an already open menu uses a fixed alpha of 120, while a first
+						// open uses grassColor.
+						int num4 = Color.FromArgb(120, 255, 255, 255).ToArgb();
+						array[0].X = (float)(this.location.X + this.size.Width);
+						array[0].Y = (float)this.location.Y;
+						array[0].Z = 0.5f;
+						array[0].Rhw = 1f;
+						array[0].Color = num4;
+						array[0].Tu = 1f;
+						array[0].Tv = 0f;
+						array[1].X = (float)(this.location.X + this.size.Width);
+						array[1].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[1].Z = 0.5f;
+						array[1].Rhw = 1f;
+						array[1].Color = num4;
+						array[1].Tu = 1f;
+						array[1].Tv = 1f;
+						array[2].X = (float)this.location.X;
+						array[2].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[2].Z = 0.5f;
+						array[2].Rhw = 1f;
+						array[2].Color = num4;
+						array[2].Tu = 0f;
+						array[2].Tv = 1f;
+						array[3].X = (float)(this.location.X + this.size.Width);
+						array[3].Y = (float)this.location.Y;
+						array[3].Z = 0.5f;
+						array[3].Rhw = 1f;
+						array[3].Color = num4;
+						array[3].Tu = 1f;
+						array[3].Tv = 0f;
+						array[4].X = (float)this.location.X;
+						array[4].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[4].Z = 0.5f;
+						array[4].Rhw = 1f;
+						array[4].Color = num4;
+						array[4].Tu = 0f;
+						array[4].Tv = 1f;
+						array[5].X = (float)this.location.X;
+						array[5].Y = (float)this.location.Y;
+						array[5].Z = 0.5f;
+						array[5].Rhw = 1f;
+						array[5].Color = num4;
+						array[5].Tu = 0f;
+						array[5].Tv = 0f;
+						graphicsStream.Write(array);
+						this.meshBuffer.Unlock();
+						this.show = true;
+					}
+					else
+					{
+						if (num > 0 && num < this.size.Width && num2 > 0 && num2 < this.size.Height * this.len)
+						{
+							int num3 = num2 / this.size.Height;
+							// The highlight buffer is rewritten only when the hovered row changes,
+							// not on every mouse move.
+							if (num3 != this.selected)
+							{
+								int num5 = this.size.Height * (num3 + 1);
+								int num6 = this.size.Height * num3;
+								GraphicsStream graphicsStream = this.vertexBuffer.Lock(0, 0, LockFlags.None);
+								CustomVertex.TransformedColored[] array = new CustomVertex.TransformedColored[6];
+								// This highlight uses backColor, whose alpha ColorValue fixes at
+								// 120. showDeskMenu uses focuColor instead.
+								int num4 = this.backColor.ToArgb();
+								array[0].X = (float)(this.location.X + this.size.Width);
+								array[0].Y = (float)(this.location.Y + num6);
+								array[0].Z = 0.5f;
+								array[0].Rhw = 1f;
+								array[0].Color = num4;
+								array[1].X = (float)(this.location.X + this.size.Width);
+								array[1].Y = (float)(this.location.Y + num5);
+								array[1].Z = 0.5f;
+								array[1].Rhw = 1f;
+								array[1].Color = num4;
+								array[2].X = (float)this.location.X;
+								array[2].Y = (float)(this.location.Y + num5);
+								array[2].Z = 0.5f;
+								array[2].Rhw = 1f;
+								array[2].Color = num4;
+								array[3].X = (float)(this.location.X + this.size.Width);
+								array[3].Y = (float)(this.location.Y + num6);
+								array[3].Z = 0.5f;
+								array[3].Rhw = 1f;
+								array[3].Color = num4;
+								array[4].X = (float)this.location.X;
+								array[4].Y = (float)(this.location.Y + num5);
+								array[4].Z = 0.5f;
+								array[4].Rhw = 1f;
+								array[4].Color = num4;
+								array[5].X = (float)this.location.X;
+								array[5].Y = (float)(this.location.Y + num6);
+								array[5].Z = 0.5f;
+								array[5].Rhw = 1f;
+								array[5].Color = num4;
+								graphicsStream.Write(array);
+								this.vertexBuffer.Unlock();
+								this.selected = num3;
+							}
+						}
+						else
+						{
+							// Moving outside the menu only clears the highlight. The menu stays
+							// open.
+							this.selected = -1;
+						}
+					}
+				}
+				else
+				{
+					// While the menu is closed, every button except Right is ignored.
+					this.selected = -1;
+					if (bu == MouseButtons.Right)
+					{
+						if (this.size.Width + x0 < maxX)
+						{
+							this.location.X = x0;
+						}
+						else
+						{
+							this.location.X = maxX - this.size.Width;
+						}
+						if (this.size.Height * this.len + y0 < maxY)
+						{
+							this.location.Y = y0;
+						}
+						else
+						{
+							this.location.Y = maxY - this.size.Height * this.len;
+						}
+						GraphicsStream graphicsStream = this.meshBuffer.Lock(0, 0, LockFlags.None);
+						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
+						int num4 = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
+						array[0].X = (float)(this.location.X + this.size.Width);
+						array[0].Y = (float)this.location.Y;
+						array[0].Z = 0.5f;
+						array[0].Rhw = 1f;
+						array[0].Color = num4;
+						array[0].Tu = 1f;
+						array[0].Tv = 0f;
+						array[1].X = (float)(this.location.X + this.size.Width);
+						array[1].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[1].Z = 0.5f;
+						array[1].Rhw = 1f;
+						array[1].Color = num4;
+						array[1].Tu = 1f;
+						array[1].Tv = 1f;
+						array[2].X = (float)this.location.X;
+						array[2].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[2].Z = 0.5f;
+						array[2].Rhw = 1f;
+						array[2].Color = num4;
+						array[2].Tu = 0f;
+						array[2].Tv = 1f;
+						array[3].X = (float)(this.location.X + this.size.Width);
+						array[3].Y = (float)this.location.Y;
+						array[3].Z = 0.5f;
+						array[3].Rhw = 1f;
+						array[3].Color = num4;
+						array[3].Tu = 1f;
+						array[3].Tv = 0f;
+						array[4].X = (float)this.location.X;
+						array[4].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[4].Z = 0.5f;
+						array[4].Rhw = 1f;
+						array[4].Color = num4;
+						array[4].Tu = 0f;
+						array[4].Tv = 1f;
+						array[5].X = (float)this.location.X;
+						array[5].Y = (float)this.location.Y;
+						array[5].Z = 0.5f;
+						array[5].Rhw = 1f;
+						array[5].Color = num4;
+						array[5].Tu = 0f;
+						array[5].Tv = 0f;
+						graphicsStream.Write(array);
+						this.meshBuffer.Unlock();
+						this.show = true;
+					}
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// This returns the currently highlighted entry and closes the menu. If nothing is
+		/// highlighted, it returns null but still closes it.
+		/// </summary>
+		internal string getMemuFock()
+		{
+			string result = null;
+			if (this.device != null && this.show)
+			{
+				try
+				{
+					if (this.selected > -1 && this.selected < this.menus.Length)
+					{
+						result = this.menus[this.selected];
+					}
+					this.show = false;
+				}
+				catch (Exception)
+				{
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// This behaves the same as showMenu, except for the highlight colour and how grassColor
+		/// becomes alpha. The down parameter is not read.
+		/// </summary>
+		internal string showDeskMenu(MouseButtons bu, int x0, int y0, int maxX, int maxY, bool down)
+		{
+			string result = null;
+			if (this.device != null)
+			{
+				int num = x0 - this.location.X;
+				int num2 = y0 - this.location.Y;
+				if (this.show)
+				{
+					if (bu == MouseButtons.Left)
+					{
+						if (num > 0 && num < this.size.Width && num2 > 0 && num2 < this.size.Height * this.len)
+						{
+							int num3 = num2 / this.size.Height;
+							result = this.menus[num3];
+						}
+						this.show = false;
+						this.selected = -1;
+					}
+					else if (bu == MouseButtons.Right)
+					{
+						this.selected = -1;
+						if (this.size.Width + x0 < maxX)
+						{
+							this.location.X = x0;
+						}
+						else
+						{
+							this.location.X = maxX - this.size.Width;
+						}
+						if (this.size.Height * this.len + y0 < maxY)
+						{
+							this.location.Y = y0;
+						}
+						else
+						{
+							this.location.Y = maxY - this.size.Height * this.len;
+						}
+						GraphicsStream graphicsStream = this.meshBuffer.Lock(0, 0, LockFlags.None);
+						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
+						// Here grassColor is read as a percentage: 40 gives 40*255/100 = 102.
+						// Values above 100 give more than 255, which Color.FromArgb rejects.
+						int num4 = Color.FromArgb(this.grassColor * 255 / 100, 255, 255, 255).ToArgb();
+						array[0].X = (float)(this.location.X + this.size.Width);
+						array[0].Y = (float)this.location.Y;
+						array[0].Z = 0.5f;
+						array[0].Rhw = 1f;
+						array[0].Color = num4;
+						array[0].Tu = 1f;
+						array[0].Tv = 0f;
+						array[1].X = (float)(this.location.X + this.size.Width);
+						array[1].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[1].Z = 0.5f;
+						array[1].Rhw = 1f;
+						array[1].Color = num4;
+						array[1].Tu = 1f;
+						array[1].Tv = 1f;
+						array[2].X = (float)this.location.X;
+						array[2].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[2].Z = 0.5f;
+						array[2].Rhw = 1f;
+						array[2].Color = num4;
+						array[2].Tu = 0f;
+						array[2].Tv = 1f;
+						array[3].X = (float)(this.location.X + this.size.Width);
+						array[3].Y = (float)this.location.Y;
+						array[3].Z = 0.5f;
+						array[3].Rhw = 1f;
+						array[3].Color = num4;
+						array[3].Tu = 1f;
+						array[3].Tv = 0f;
+						array[4].X = (float)this.location.X;
+						array[4].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[4].Z = 0.5f;
+						array[4].Rhw = 1f;
+						array[4].Color = num4;
+						array[4].Tu = 0f;
+						array[4].Tv = 1f;
+						array[5].X = (float)this.location.X;
+						array[5].Y = (float)this.location.Y;
+						array[5].Z = 0.5f;
+						array[5].Rhw = 1f;
+						array[5].Color = num4;
+						array[5].Tu = 0f;
+						array[5].Tv = 0f;
+						graphicsStream.Write(array);
+						this.meshBuffer.Unlock();
+						this.show = true;
+					}
+					else
+					{
+						if (num > 0 && num < this.size.Width && num2 > 0 && num2 < this.size.Height * this.len)
+						{
+							int num3 = num2 / this.size.Height;
+							if (num3 != this.selected)
+							{
+								int num5 = this.size.Height * (num3 + 1);
+								int num6 = this.size.Height * num3;
+								GraphicsStream graphicsStream = this.vertexBuffer.Lock(0, 0, LockFlags.None);
+								CustomVertex.TransformedColored[] array = new CustomVertex.TransformedColored[6];
+								int num4 = this.focuColor.ToArgb();
+								array[0].X = (float)(this.location.X + this.size.Width);
+								array[0].Y = (float)(this.location.Y + num6);
+								array[0].Z = 0.5f;
+								array[0].Rhw = 1f;
+								array[0].Color = num4;
+								array[1].X = (float)(this.location.X + this.size.Width);
+								array[1].Y = (float)(this.location.Y + num5);
+								array[1].Z = 0.5f;
+								array[1].Rhw = 1f;
+								array[1].Color = num4;
+								array[2].X = (float)this.location.X;
+								array[2].Y = (float)(this.location.Y + num5);
+								array[2].Z = 0.5f;
+								array[2].Rhw = 1f;
+								array[2].Color = num4;
+								array[3].X = (float)(this.location.X + this.size.Width);
+								array[3].Y = (float)(this.location.Y + num6);
+								array[3].Z = 0.5f;
+								array[3].Rhw = 1f;
+								array[3].Color = num4;
+								array[4].X = (float)this.location.X;
+								array[4].Y = (float)(this.location.Y + num5);
+								array[4].Z = 0.5f;
+								array[4].Rhw = 1f;
+								array[4].Color = num4;
+								array[5].X = (float)this.location.X;
+								array[5].Y = (float)(this.location.Y + num6);
+								array[5].Z = 0.5f;
+								array[5].Rhw = 1f;
+								array[5].Color = num4;
+								graphicsStream.Write(array);
+								this.vertexBuffer.Unlock();
+								this.selected = num3;
+							}
+						}
+						else
+						{
+							this.selected = -1;
+						}
+					}
+				}
+				else
+				{
+					this.selected = -1;
+					if (bu == MouseButtons.Right)
+					{
+						if (this.size.Width + x0 < maxX)
+						{
+							this.location.X = x0;
+						}
+						else
+						{
+							this.location.X = maxX - this.size.Width;
+						}
+						if (this.size.Height * this.len + y0 < maxY)
+						{
+							this.location.Y = y0;
+						}
+						else
+						{
+							this.location.Y = maxY - this.size.Height * this.len;
+						}
+						GraphicsStream graphicsStream = this.meshBuffer.Lock(0, 0, LockFlags.None);
+						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
+						int num4 = Color.FromArgb(this.grassColor * 255 / 100, 255, 255, 255).ToArgb();
+						array[0].X = (float)(this.location.X + this.size.Width);
+						array[0].Y = (float)this.location.Y;
+						array[0].Z = 0.5f;
+						array[0].Rhw = 1f;
+						array[0].Color = num4;
+						array[0].Tu = 1f;
+						array[0].Tv = 0f;
+						array[1].X = (float)(this.location.X + this.size.Width);
+						array[1].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[1].Z = 0.5f;
+						array[1].Rhw = 1f;
+						array[1].Color = num4;
+						array[1].Tu = 1f;
+						array[1].Tv = 1f;
+						array[2].X = (float)this.location.X;
+						array[2].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[2].Z = 0.5f;
+						array[2].Rhw = 1f;
+						array[2].Color = num4;
+						array[2].Tu = 0f;
+						array[2].Tv = 1f;
+						array[3].X = (float)(this.location.X + this.size.Width);
+						array[3].Y = (float)this.location.Y;
+						array[3].Z = 0.5f;
+						array[3].Rhw = 1f;
+						array[3].Color = num4;
+						array[3].Tu = 1f;
+						array[3].Tv = 0f;
+						array[4].X = (float)this.location.X;
+						array[4].Y = (float)(this.location.Y + this.size.Height * this.len);
+						array[4].Z = 0.5f;
+						array[4].Rhw = 1f;
+						array[4].Color = num4;
+						array[4].Tu = 0f;
+						array[4].Tv = 1f;
+						array[5].X = (float)this.location.X;
+						array[5].Y = (float)this.location.Y;
+						array[5].Z = 0.5f;
+						array[5].Rhw = 1f;
+						array[5].Color = num4;
+						array[5].Tu = 0f;
+						array[5].Tv = 0f;
+						graphicsStream.Write(array);
+						this.meshBuffer.Unlock();
+						this.show = true;
+					}
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Corners may come in any order, because the two triangles cover the same rectangle either
+		/// way. Nothing is written unless dragshow is set. Render draws this buffer only while
+		/// dragshow stays true.
+		/// </summary>
+		internal void MouseDrag(int x1, int y1, int x2, int y2)
+		{
+			if (this.dragshow)
+			{
+				GraphicsStream graphicsStream = this.dragBuffer.Lock(0, 0, LockFlags.None);
+				CustomVertex.TransformedColored[] array = new CustomVertex.TransformedColored[6];
+				// The drag fill keeps focuColor's RGB with alpha fixed at 50, so the scene shows
+				// through.
+				int num = Color.FromArgb(50, this.focuColor).ToArgb();
+				array[0].X = (float)x2;
+				array[0].Y = (float)y1;
+				array[0].Z = 0.5f;
+				array[0].Rhw = 1f;
+				array[0].Color = num;
+				array[1].X = (float)x2;
+				array[1].Y = (float)y2;
+				array[1].Z = 0.5f;
+				array[1].Rhw = 1f;
+				array[1].Color = num;
+				array[2].X = (float)x1;
+				array[2].Y = (float)y2;
+				array[2].Z = 0.5f;
+				array[2].Rhw = 1f;
+				array[2].Color = num;
+				array[3].X = (float)x2;
+				array[3].Y = (float)y1;
+				array[3].Z = 0.5f;
+				array[3].Rhw = 1f;
+				array[3].Color = num;
+				array[4].X = (float)x1;
+				array[4].Y = (float)y2;
+				array[4].Z = 0.5f;
+				array[4].Rhw = 1f;
+				array[4].Color = num;
+				array[5].X = (float)x1;
+				array[5].Y = (float)y1;
+				array[5].Z = 0.5f;
+				array[5].Rhw = 1f;
+				array[5].Color = num;
+				graphicsStream.Write(array);
+				this.dragBuffer.Unlock();
+			}
+		}
+
+		internal void Render()
+		{
+			if (this.device != null)
+			{
+				// The current vertex format is saved so the menu passes can restore it for the
+				// scene. It is restored only when the menu is drawn, not after a drag-only pass.
+				VertexFormats vertexFormat = this.device.VertexFormat;
+				this.device.RenderState.AlphaBlendEnable = true;
+				this.device.RenderState.SourceBlend = Blend.SourceAlpha;
+				this.device.RenderState.DestinationBlend = Blend.InvSourceAlpha;
+				if (this.dragshow)
+				{
+					this.device.Material = this.backMater;
+					this.device.SetTexture(0, null);
+					this.device.SetStreamSource(0, this.dragBuffer, 0);
+					this.device.VertexFormat = (VertexFormats.Transformed | VertexFormats.Diffuse);
+					this.device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+				}
+				if (this.show && this.menus != null)
+				{
+					this.device.RenderState.AlphaTestEnable = true;
+					// Alpha testing drops texels with alpha below 8, so the blank parts of the
+					// text bitmap leave no faint box over the scene.
+					this.device.RenderState.ReferenceAlpha = 8;
+					this.device.RenderState.AlphaFunction = Compare.GreaterEqual;
+					// Draw order matters: background first, then the highlight band, then the
+					// text. This keeps the text above the highlight.
+					if (this.backImage != null)
+					{
+						this.device.SetTexture(0, this.backImage);
+						this.device.Material = this.backMater;
+					}
+					if (this.meshBuffer != null)
+					{
+						this.device.SetStreamSource(0, this.meshBuffer, 0);
+						this.device.VertexFormat = (VertexFormats.Transformed | VertexFormats.Diffuse | VertexFormats.Texture1);
+						this.device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+					}
+					if (this.selected > -1)
+					{
+						this.device.SetTexture(0, null);
+						this.device.SetStreamSource(0, this.vertexBuffer, 0);
+						this.device.VertexFormat = (VertexFormats.Transformed | VertexFormats.Diffuse);
+						this.device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+					}
+					// The text pass reuses meshBuffer, so the 256x256 text bitmap is stretched
+					// over the same rectangle as the background.
+					if (this.grc != null)
+					{
+						if (this.fontImage != null)
+						{
+							this.device.SetTexture(0, this.fontImage);
+							this.device.Material = this.backMater;
+						}
+						if (this.meshBuffer != null)
+						{
+							this.device.SetStreamSource(0, this.meshBuffer, 0);
+							this.device.VertexFormat = (VertexFormats.Transformed | VertexFormats.Diffuse | VertexFormats.Texture1);
+							this.device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+						}
+					}
+					this.device.VertexFormat = vertexFormat;
+				}
+			}
+		}
+	}
