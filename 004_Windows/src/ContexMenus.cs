@@ -1,3 +1,4 @@
+using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using System;
 using System.Drawing;
@@ -5,6 +6,8 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.Windows.Forms;
+using Font = System.Drawing.Font;
+using Blend = Microsoft.DirectX.Direct3D.Blend;
 
 	public class ContexMenus
 	{
@@ -31,6 +34,25 @@ using System.Windows.Forms;
 		private VertexBuffer dragBuffer;
 		private bool bSupportsAlphaBlend = false;
 		private Font font;
+
+		/// <summary>
+		/// Each row is per.Height high; the three buffers hold the highlight band, the menu
+		/// quad and the drag fill.
+		/// </summary>
+		public ContexMenus(Device device, GraphicsClass grc, Size per, Font font)
+		{
+			this.device = device;
+			this.grc = grc;
+			this.size = per;
+			this.font = font;
+			this.selected = -1;
+			this.vertexBuffer = new VertexBuffer(typeof(CustomVertex.TransformedColored), 6, device, Usage.None, CustomVertex.TransformedColored.Format, Pool.Default);
+			this.meshBuffer = new VertexBuffer(typeof(CustomVertex.TransformedColoredTextured), 6, device, Usage.None, CustomVertex.TransformedColoredTextured.Format, Pool.Default);
+			this.dragBuffer = new VertexBuffer(typeof(CustomVertex.TransformedColored), 6, device, Usage.None, CustomVertex.TransformedColored.Format, Pool.Default);
+			this.backMater = new Material();
+			this.backMater.Diffuse = Color.White;
+			this.backMater.Ambient = Color.White;
+		}
 
 		public void setMenuStrings(Size per, Color c, string[] text)
 		{

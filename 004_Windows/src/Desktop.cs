@@ -998,7 +998,7 @@ public class Desktop
 	/// <param name="xx">鼠标的位置X</param>
 	/// <param name="yy">鼠标的位置Y</param>
 	/// <returns>当前图标能不能操作</returns>
-	private bool deskLostFock(MouseButtons bu, int xx, int yy)
+	internal bool deskLostFock(MouseButtons bu, int xx, int yy)
 	{
 		bool value=true;
 		this.matProj = this.device.GetTransform(TransformType.Projection);
@@ -1147,7 +1147,7 @@ public class Desktop
 		        	string alink=(string)arr.GetValue(i);
 		            if (System.IO.File.Exists(alink))
 		            {
-		                int ddsf = alink.LastIndexOf(@"\");
+		                int ddsf = alink.LastIndexOfAny(@"\/".ToCharArray());
 		                if (ddsf > 0)
 		                    fileName = alink.Substring(ddsf + 1);
 		                srcPath = this.currentUserdesk + @"\" +fileName;
@@ -1194,19 +1194,17 @@ public class Desktop
 		            else if (System.IO.Directory.Exists(alink))//文件夹
 		            {
 		                #region Travalldir()
-		                int ddsf = alink.LastIndexOf(@"\");
+		                int ddsf = alink.LastIndexOfAny(@"\/".ToCharArray());
 		                if (ddsf > -1)
 		                {
-		                    // This substring keeps the leading backslash, so srcPath is built
-		                    // without a separator. The "Copy_" prefix therefore goes before the
-		                    // backslash.
-		                    fileName = alink.Substring(ddsf);
-		                    srcPath = currentUserdesk + fileName;
+		                    // The "Copy_" prefix goes before the folder's own name.
+		                    fileName = alink.Substring(ddsf + 1);
+		                    srcPath = currentUserdesk + @"\" + fileName;
 	                        for (int d = 0; d < 50; d++)
 	                        {
 	                            if (System.IO.Directory.Exists(srcPath)){
 	                                fileName = "Copy_" + fileName;
-	                                srcPath = currentUserdesk + fileName;
+	                                srcPath = currentUserdesk + @"\" + fileName;
 	                            }else
 	                            {
 	                                break;
@@ -1214,10 +1212,8 @@ public class Desktop
 	                        }
 	                        System.IO.Directory.CreateDirectory(srcPath);
 	
-							// Contents are copied by cutting each source path at ddsf+1 and
-							// appending it to the desktop. This places them under the original
-							// folder name and not under the renamed srcPath.
-							copyto(alink, currentUserdesk +@"\" , ddsf + 1);
+							// Contents go under the new folder, renamed or not.
+							copyto(alink, srcPath + @"\", alink.Length + 1);
 	                        ddsf = srcPath.LastIndexOf(@"\");
 	                        if (ddsf > 0)
 	                            fileName = srcPath.Substring(ddsf + 1) + ".lnk";
@@ -1254,7 +1250,7 @@ public class Desktop
 			        	string alink=(string)arr.GetValue(i);
 			            if (System.IO.File.Exists(alink))
 			            {
-			                int ddsf = alink.LastIndexOf(@"\");
+			                int ddsf = alink.LastIndexOfAny(@"\/".ToCharArray());
 			                if (ddsf > 0)
 			                    fileName = alink.Substring(ddsf + 1);
 			                srcPath = this.currentUserdesk + @"\" +fileName;
@@ -1296,16 +1292,16 @@ public class Desktop
 			            else if (System.IO.Directory.Exists(alink))//文件夹
 			            {
 			                #region Travalldir()
-			                int ddsf = alink.LastIndexOf(@"\");
+			                int ddsf = alink.LastIndexOfAny(@"\/".ToCharArray());
 			                if (ddsf > -1)
 			                {
-			                    fileName = alink.Substring(ddsf);
-			                    srcPath = currentUserdesk + fileName;
+			                    fileName = alink.Substring(ddsf + 1);
+			                    srcPath = currentUserdesk + @"\" + fileName;
 		                        for (int d = 0; d < 50; d++)
 		                        {
 		                            if (System.IO.Directory.Exists(srcPath)){
 		                                fileName = "Copy_" + fileName;
-		                                srcPath = currentUserdesk + fileName;
+		                                srcPath = currentUserdesk + @"\" + fileName;
 		                            }else
 		                            {
 		                                break;
@@ -1313,7 +1309,7 @@ public class Desktop
 		                        }
 		                        System.IO.Directory.CreateDirectory(srcPath);
 		
-								copyto(alink, currentUserdesk +@"\" , ddsf + 1);
+								copyto(alink, srcPath + @"\", alink.Length + 1);
 		                        ddsf = srcPath.LastIndexOf(@"\");
 		                        if (ddsf > 0)
 		                            fileName = srcPath.Substring(ddsf + 1) + ".lnk";
@@ -1480,7 +1476,7 @@ public class Desktop
 		            string link=this.getLink(icon.linkName,false);
 		            FileProper per=new FileProper(this,link);
 		            
-					int index=link.LastIndexOf("\\");
+					int index=link.LastIndexOfAny(@"\/".ToCharArray());
 					if (index > -1)
 					{ 
 						string fileName = link.Substring(index+1);
@@ -1630,7 +1626,7 @@ public class Desktop
 			{
 				if(System.IO.File.GetAttributes(tempdesk[i])!=System.IO.FileAttributes.Hidden)
 				{
-					index=tempdesk[i].LastIndexOf(@"\");
+					index=tempdesk[i].LastIndexOfAny(@"\/".ToCharArray());
 					if (index > -1)
 					{
 						//快捷方式放置的位置
@@ -1672,7 +1668,7 @@ public class Desktop
 			{
 				if(System.IO.File.GetAttributes(tempdesk[i])!=System.IO.FileAttributes.Hidden)
 				{
-					append=tempdesk[i].LastIndexOf(@"\");
+					append=tempdesk[i].LastIndexOfAny(@"\/".ToCharArray());
 					if (append > -1)
 					{
 						//快捷方式放置的位置
