@@ -43,3 +43,37 @@ public class InputTests
 		}
 	}
 }
+
+public class MoveTests
+{
+	[Fact]
+	public void DragsMoveAndTurnIconsPanAndZoomThePage()
+	{
+		using (World w = new World())
+		{
+			Icon3d note = w.Icon("note");
+			Point p = w.At(note);
+			float x = note.point.X;
+			w.Drag(MouseButtons.Left, p, new Point(p.X + 60, p.Y));
+			Assert.True(note.point.X > x + 5);
+			Assert.Equal(new[] { "note" }, w.Selected);
+
+			p = w.At(note);
+			w.Drag(MouseButtons.Right, p, new Point(p.X + 40, p.Y));
+			Assert.Equal(40, note.Xangle);
+			Assert.Null(w.OpenMenu);
+
+			Point empty = new Point(700, 500);
+			w.Click(MouseButtons.Left, empty);
+			float pageX = w.desk.pageX;
+			w.Key(Keys.ShiftKey, true);
+			w.Drag(MouseButtons.Left, empty, new Point(650, 500));
+			Assert.True(w.desk.pageX < pageX);
+			w.Drag(MouseButtons.Right, empty, new Point(700, 480));
+			Assert.Equal(140, w.desk.pageZ);
+			w.Drag(MouseButtons.Right, empty, new Point(700, 300));
+			Assert.Equal(10, w.desk.pageZ);
+			w.Key(Keys.ShiftKey, false);
+		}
+	}
+}

@@ -121,6 +121,8 @@ class World : GraphicsClass
 	public static readonly string[] IconMenu = { "打开", "复制", "删除", "属性", "更改图标" };
 	public static readonly string[] DeskMenu = { "粘贴", "新建文件夹", "排列图标", "刷新", "定时器", "重新启动", "注销", "重启电脑", "关机", "退出" };
 
+	public ContexMenus OpenMenu { get { return (ContexMenus)typeof(GraphicsClass).GetField("openMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(this); } }
+
 	public Icon3d[] Icons { get { return desk.iconList.Cast<Icon3d>().ToArray(); } }
 
 	public Icon3d Icon(string name) { return Icons.Single(i => i.IconName == name); }
@@ -136,6 +138,7 @@ class World : GraphicsClass
 
 	protected override void Dispose(bool disposing)
 	{
+		buynow.timer1.Dispose();
 		buynow.notifyIcon1.Dispose();
 		buynow.Dispose();
 		cont.Dispose();

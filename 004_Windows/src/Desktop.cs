@@ -257,7 +257,7 @@ public class Desktop
   
    /// <summary>
    /// Adds icons only for links that have no cached .jpg yet. New icons take the ScreenPoint slots
-   /// from the current iconList count onward, and ScreenPoint is not grown here.
+   /// from the current iconList count onward, and ScreenPoint grows when they run out.
    /// </summary>
    internal void UpdateDesktop(){
    	System.IO.FileStream fs=null;
@@ -293,6 +293,8 @@ public class Desktop
 					Icon3d icon3d = new Icon3d(this);
 					icon3d.loadTexture(allfile[i],userIconPath);
 					//得到新的图标的位置
+					if (indexPoint >= ScreenPoint.Count)
+						countPoint(indexPoint + 1);
 					icon3d.point = (Vector3)ScreenPoint[indexPoint];
 					iconList.Add(icon3d);
 					indexPoint++;
