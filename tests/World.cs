@@ -82,6 +82,8 @@ class World : GraphicsClass
 	public void Frame()
 	{
 		Application.DoEvents();
+		elapsedTime = 0.1f;
+		appTime += elapsedTime;
 		FrameMove();
 		Render();
 	}
@@ -95,6 +97,11 @@ class World : GraphicsClass
 	public void Move(MouseButtons b, Point p) { OnMouseMove(new MouseEventArgs(b, 0, p.X, p.Y, 0)); Frame(); }
 	public void Up(MouseButtons b, Point p) { OnMouseUp(new MouseEventArgs(b, 1, p.X, p.Y, 0)); Frame(); }
 	public void DoubleClick(Point p) { OnMouseDoubleClick(new MouseEventArgs(MouseButtons.Left, 2, p.X, p.Y, 0)); Frame(); }
+	public void Message(int msg, int wParam)
+	{
+		Message m = System.Windows.Forms.Message.Create(Handle, msg, (IntPtr)wParam, IntPtr.Zero);
+		WndProc(ref m);
+	}
 	public void Activate() { OnActivated(EventArgs.Empty); Frame(); }
 
 	public void Click(MouseButtons b, Point p)
