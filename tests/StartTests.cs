@@ -1,0 +1,38 @@
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+public class StartTests
+{
+	static Process Start(string desktops)
+	{
+		ProcessStartInfo info = new ProcessStartInfo(Path.Combine(Fixture.Out, "..", "stubs", "start", "start")) { UseShellExecute = false };
+		info.EnvironmentVariables["COMMON_DESKTOP"] = Path.Combine(desktops, "common");
+		info.EnvironmentVariables["DESKTOP"] = Path.Combine(desktops, "desktop");
+		info.EnvironmentVariables["PERSONAL"] = Path.Combine(desktops, "personal");
+		return Process.Start(info);
+	}
+
+	[Fact]
+	public void ASecondStartEndsTheInstanceOlderThanTenSecondsAndRuns()
+	{
+		string desktops = Fixture.Temp("start");
+		Directory.CreateDirectory(Path.Combine(desktops, "desktop"));
+		File.WriteAllText(Path.Combine(desktops, "desktop", "started.txt"), "");
+		string user = Path.Combine(Fixture.Out, "desktop3d", "screen", "users", SystemInformation.UserName);
+		if (Directory.Exists(user))
+			Directory.Delete(user, true);
+		string link = Path.Combine(user, "links", "started.lnk");
+		Process first = Start(desktops);
+		Assert.True(Fixture.Until(() => File.Exists(link), 20000));
+		Thread.Sleep(11000);
+		Assert.False(first.HasExited);
+		Process second = Start(desktops);
+		Assert.True(first.WaitForExit(15000));
+		Thread.Sleep(3000);
+		Assert.False(second.HasExited);
+		second.Kill();
+	}
+}
