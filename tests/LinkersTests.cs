@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using System.Text;
 using Xunit;
 
@@ -20,6 +22,14 @@ public class LinkersTests
 			Assert.Equal(file, cont.axLinkers1.GetLinkPath(Path.Combine(dir, "file.lnk")));
 			Assert.Equal(folder, cont.axLinkers1.GetLinkPath(Path.Combine(dir, "folder.lnk")));
 			Assert.Equal("target§" + file + "§startupdir§" + dir + "§run§1", cont.axLinkers1.GetLinkString(Path.Combine(dir, "file.lnk")));
+			string about = null;
+			using (Timer closer = new Timer { Interval = 50 })
+			{
+				closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Text == "About Linkers").ToArray()) { about = f.Text; f.Close(); } };
+				closer.Start();
+				cont.axLinkers1.AboutBox();
+			}
+			Assert.NotNull(about);
 		}
 	}
 

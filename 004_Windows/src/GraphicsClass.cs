@@ -41,7 +41,8 @@ public class GraphicsClass : DesktopWorld
 		iconMenu = NewMenu(new string[] { "打开", "复制", "删除", "属性", "更改图标" });
 		deskMenu = NewMenu(new string[] { "粘贴", "新建文件夹", "排列图标", "刷新", "定时器", "重新启动", "注销", "重启电脑", "关机", "退出" });
 		worldMenu = NewMenu(null);
-		worldMenu.grassColor = 120;
+		//桌面的两个菜单按百分比读透明度
+		iconMenu.grassColor = deskMenu.grassColor = 60;
 		//加载场景
 		root = new Robot(this, device, soundDevice, presentParams);
 		foreach (string file in System.IO.Directory.GetFiles(desk.matterPath))
@@ -71,7 +72,6 @@ public class GraphicsClass : DesktopWorld
 		menu.fontColor = Color.White;
 		menu.focuColor = Color.FromArgb(120, Color.SteelBlue);
 		menu.ColorValue = Color.SteelBlue;
-		menu.grassColor = 60;
 		menu.setMenu(entries);
 		return menu;
 	}
@@ -199,7 +199,8 @@ public class GraphicsClass : DesktopWorld
 		}
 		else if (e.Button == MouseButtons.Right && !dragged)
 		{
-			menuRobot = menuRobot != null ? menuRobot : (root.robots.Count > 0 ? (Robot)root.robots[0] : null);
+			if (menuRobot == null && root.robots.Count > 0)
+				menuRobot = (Robot)root.robots[0];
 			if (menuRobot != null)
 			{
 				worldMenu.setMenu(menuRobot.getRithtMenu());
