@@ -37,10 +37,6 @@ namespace Microsoft.DirectX.Direct3D
 
     public enum DepthFormat { D16 = 80 }
 
-    public enum Format { Unknown = 0 }
-
-    public enum PresentInterval { Default = 0, One = 1, Immediate = unchecked((int)0x80000000) }
-
     [Flags]
     public enum ClearFlags { Target = 1, ZBuffer = 2 }
 
@@ -53,8 +49,6 @@ namespace Microsoft.DirectX.Direct3D
     public enum Blend { Zero = 1, One = 2, SourceAlpha = 5, InvSourceAlpha = 6 }
 
     public enum Compare { GreaterEqual = 7, Always = 8 }
-
-    public enum Cull { None = 1, CounterClockwise = 3 }
 
     public enum PrimitiveType { TriangleList = 4 }
 
@@ -90,8 +84,6 @@ namespace Microsoft.DirectX.Direct3D
         public DepthFormat AutoDepthStencilFormat;
         public int BackBufferWidth;
         public int BackBufferHeight;
-        public Format BackBufferFormat;
-        public PresentInterval PresentationInterval;
 
         internal PresentParameters Copy() => (PresentParameters)MemberwiseClone();
     }
@@ -210,8 +202,6 @@ namespace Microsoft.DirectX.Direct3D
         public bool AlphaTestEnable { get; set; }
         public int ReferenceAlpha { get; set; }
         public Compare AlphaFunction { get; set; } = Compare.Always;
-        public bool Lighting { get; set; } = true;
-        public Cull CullMode { get; set; } = Cull.CounterClockwise;
     }
 
     public class TextureStates
