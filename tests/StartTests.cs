@@ -19,14 +19,11 @@ public class StartTests
 	public void ASecondStartEndsTheInstanceOlderThanTenSecondsAndRuns()
 	{
 		string desktops = Fixture.Temp("start");
-		Directory.CreateDirectory(Path.Combine(desktops, "desktop"));
-		File.WriteAllText(Path.Combine(desktops, "desktop", "started.txt"), "");
 		string user = Path.Combine(Fixture.Out, "desktop3d", "screen", "users", SystemInformation.UserName);
 		if (Directory.Exists(user))
 			Directory.Delete(user, true);
-		string link = Path.Combine(user, "links", "started.lnk");
 		Process first = Start(desktops);
-		Assert.True(Fixture.Until(() => File.Exists(link), 20000));
+		Assert.True(Fixture.Until(() => File.Exists(Path.Combine(user, "links", "我的文档.lnk")), 20000));
 		Thread.Sleep(11000);
 		Assert.False(first.HasExited);
 		Process second = Start(desktops);
