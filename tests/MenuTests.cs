@@ -18,8 +18,7 @@ public class MenuTests
 	{
 		using (World w = new World())
 		{
-			w.Click(MouseButtons.Left, w.At(w.Icon("note")));
-			w.Menu(w.At(w.Icon("note")), "复制", World.IconMenu);
+			w.IconMenuPick("note", "复制");
 			string[] files = (string[])Clipboard.GetDataObject().GetData(DataFormats.Serializable);
 			Assert.Equal("note.lnk", Path.GetFileName(files.Single()));
 		}
@@ -30,9 +29,7 @@ public class MenuTests
 	{
 		using (World w = new World())
 		{
-			Point p = w.At(w.Icon("note"));
-			w.Click(MouseButtons.Left, p);
-			w.Menu(p, "删除", World.IconMenu);
+			w.IconMenuPick("note", "删除");
 			Assert.DoesNotContain("note", w.Icons.Select(i => i.IconName));
 			Assert.Empty(w.Selected);
 			Assert.False(File.Exists(Path.Combine(World.Desktop, "note.txt")));
@@ -46,9 +43,7 @@ public class MenuTests
 	{
 		using (World w = new World())
 		{
-			Point p = w.At(w.Icon("folderA"));
-			w.Click(MouseButtons.Left, p);
-			w.Menu(p, "属性", World.IconMenu);
+			w.IconMenuPick("folderA", "属性");
 			FileProper per = Application.OpenForms.OfType<FileProper>().Single();
 			Assert.Equal("folderA", per.textBox1.Text);
 			Assert.Equal("文件夹", per.textBox2.Text);
@@ -66,9 +61,7 @@ public class MenuTests
 	{
 		using (World w = new World())
 		{
-			Point p = w.At(w.Icon("note"));
-			w.Click(MouseButtons.Left, p);
-			w.Menu(p, "更改图标", World.IconMenu);
+			w.IconMenuPick("note", "更改图标");
 			IconNewSet set = Application.OpenForms.OfType<IconNewSet>().Single();
 			Bitmap red = new Bitmap(16, 16);
 			using (Graphics g = Graphics.FromImage(red))

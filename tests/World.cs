@@ -125,6 +125,14 @@ class World : GraphicsClass
 		Click(MouseButtons.Left, new Point(p.X + 10, p.Y + 10 + 20 * Array.IndexOf(entries, entry)));
 	}
 
+	/// <summary>Selects an icon with a click and picks an entry of the icon menu on it.</summary>
+	public void IconMenuPick(string icon, string entry)
+	{
+		Point p = At(Icon(icon));
+		Click(MouseButtons.Left, p);
+		Menu(p, entry, IconMenu);
+	}
+
 	public static readonly string[] IconMenu = { "打开", "复制", "删除", "属性", "更改图标" };
 	public static readonly string[] DeskMenu = { "粘贴", "新建文件夹", "排列图标", "刷新", "定时器", "重新启动", "注销", "重启电脑", "关机", "退出" };
 
