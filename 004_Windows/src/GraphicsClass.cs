@@ -257,7 +257,7 @@ public class GraphicsClass : DesktopWorld
 			case "删除": desk.delIcon(); ClearSelection(); break;
 			case "属性": desk.Propers(); break;
 			case "更改图标": desk.ResIcon(); break;
-			case "粘贴": desk.pasteIcons(); break;
+			case "粘贴": if (Clipboard.GetDataObject() != null) desk.pasteIcons(); break;	//Mono 下剪贴板空时为 null
 			case "新建文件夹": desk.CreateDir(); break;
 			case "排列图标": desk.lineIcon(); break;
 			case "刷新": desk.iconReload(); desk.ReCreate(); break;
