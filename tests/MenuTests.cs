@@ -2,6 +2,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 public class MenuTests
@@ -39,10 +40,17 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void PropertiesShowTheFolderAndOkAppliesTheAttribute()
+	public void PropertiesShowTheFileAndTheFolderAndOkAppliesTheAttribute()
 	{
+		Registry.ClassesRoot.CreateSubKey(".txt").SetValue("", "txtfile");
+		Registry.ClassesRoot.CreateSubKey("txtfile").SetValue("", "text/plain");
 		using (World w = new World())
 		{
+			w.IconMenuPick("note", "属性");
+			FileProper file = Application.OpenForms.OfType<FileProper>().Single();
+			Assert.Equal("text/plain", file.textBox2.Text);
+			Assert.StartsWith("4 ", file.textBox4.Text);
+			file.Close();
 			w.IconMenuPick("folderA", "属性");
 			FileProper per = Application.OpenForms.OfType<FileProper>().Single();
 			Assert.Equal("folderA", per.textBox1.Text);
@@ -91,6 +99,19 @@ public class MenuTests
 			Assert.Equal("other note", File.ReadAllText(Path.Combine(World.Desktop, "Copy_note.txt")));
 			Assert.True(File.Exists(User("links", "Copy_folderA.lnk")));
 			Assert.True(File.Exists(User("links", "Copy_note.lnk")));
+		}
+	}
+
+	[Fact]
+	public void PasteWithAnEmptyClipboardLeavesTheDesktopAndTheWindow()
+	{
+		using (World w = new World())
+		{
+			Clipboard.Clear();
+			string[] before = Directory.GetFileSystemEntries(World.Desktop);
+			w.Menu(Empty, "粘贴", World.DeskMenu);
+			Assert.True(w.Created);
+			Assert.Equal(before, Directory.GetFileSystemEntries(World.Desktop));
 		}
 	}
 
