@@ -22,14 +22,27 @@ public class StartTests
 		string user = Path.Combine(Fixture.Out, "desktop3d", "screen", "users", SystemInformation.UserName);
 		if (Directory.Exists(user))
 			Directory.Delete(user, true);
-		Process first = Start(desktops);
-		Assert.True(Fixture.Until(() => File.Exists(Path.Combine(user, "links", "我的文档.lnk")), 20000));
-		Thread.Sleep(11000);
-		Assert.False(first.HasExited);
-		Process second = Start(desktops);
-		Assert.True(first.WaitForExit(15000));
-		Thread.Sleep(3000);
-		Assert.False(second.HasExited);
-		second.Kill();
+		Process first = Start(desktops), second = null;
+		try
+		{
+			Assert.True(Fixture.Until(() => File.Exists(Path.Combine(user, "links", "我的文档.lnk")), 20000));
+			Thread.Sleep(11000);
+			Assert.False(first.HasExited);
+			second = Start(desktops);
+			Assert.True(first.WaitForExit(15000));
+			Thread.Sleep(3000);
+			Assert.False(second.HasExited);
+		}
+		finally
+		{
+			foreach (Process p in new[] { first, second })
+				if (p != null && !p.HasExited)
+				{
+					p.Kill();
+					p.WaitForExit();
+				}
+			if (Directory.Exists(user))
+				Directory.Delete(user, true);
+		}
 	}
 }
