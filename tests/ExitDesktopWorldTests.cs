@@ -1,6 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 public class ExitDesktopWorldTests
@@ -44,5 +46,23 @@ public class ExitDesktopWorldTests
 		Fixture.Mono(Exe, "");
 		Assert.False(main.HasExited);
 		main.Kill();
+	}
+
+	[Fact]
+	public void TheWorkerLeavesTheFormToItsOwnThread()
+	{
+		var main = Fixture.FakeMain();
+		AppDomain domain = AppDomain.CreateDomain("exit", null, AppDomain.CurrentDomain.BaseDirectory, null, false);
+		domain.DoCallBack(CheckCrossThreadCalls);
+		Thread run = new Thread(() => domain.ExecuteAssembly(Exe, new[] { "退出" }));
+		run.IsBackground = true;
+		run.Start();
+		Assert.True(run.Join(10000));
+		Assert.True(main.WaitForExit(5000));
+	}
+
+	static void CheckCrossThreadCalls()
+	{
+		Control.CheckForIllegalCrossThreadCalls = true;
 	}
 }

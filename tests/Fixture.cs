@@ -29,7 +29,7 @@ static class Fixture
 		string exe = Path.Combine(Temp("fakemain"), "MatterWorld");
 		File.Copy("/bin/sleep", exe);
 		Process p = Process.Start(new ProcessStartInfo(exe, "60") { UseShellExecute = false });
-		Thread.Sleep(200);
+		Until(() => Array.Exists(Process.GetProcessesByName("MatterWorld"), x => x.Id == p.Id));
 		return p;
 	}
 

@@ -81,7 +81,7 @@ namespace ExitDesktopWorld
 			{
 			}
 			
-			this.Hide();
+			this.Invoke(new MethodInvoker(this.Hide));
 			try
 			{
 				Thread.Sleep(200);
@@ -120,7 +120,8 @@ namespace ExitDesktopWorld
              public void starts()
 		{
 			// The work runs off the UI thread so the constructor returns and Application.Run can
-			// begin.
+			// begin; it reaches the form through Invoke, which needs the form's handle.
+			CreateHandle();
 			the = new System.Threading.Thread(new System.Threading.ThreadStart(runs));
 			the.Start();
 		}
@@ -188,7 +189,7 @@ namespace ExitDesktopWorld
       
 			try
 			{
-				Application.Exit();
+				this.Invoke(new MethodInvoker(Application.Exit));
 			}
 			catch(Exception)
 			{
