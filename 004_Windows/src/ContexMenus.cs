@@ -67,14 +67,18 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 			int x = 20;
 			int num2 = 2;
 			int num3 = 6;
+			SolidBrush brush = new SolidBrush(c);
 			for (int i = 0; i < num; i++)
 			{
-				// Row i is drawn at y = 6*i + i*per.Height + 2. With Height 20, row 2 sits at y =
-				// 54. Hit testing in showMenu uses plain Height-sized rows, with no 6-pixel gap.
-				graphics.DrawString(text[i], this.font, new SolidBrush(c), (float)x, (float)(num3 * i + i * per.Height + num2), StringFormat.GenericTypographic);
+				// The bitmap is stretched over len rows of per.Height, so row i is drawn at its
+				// share of the 256 pixels: with five rows, row 2 sits at y = 104, on screen 40.
+				graphics.DrawString(text[i], this.font, brush, (float)x, (float)(i * 256 / num + num2), StringFormat.GenericTypographic);
 			}
+			brush.Dispose();
+			graphics.Dispose();
 			// A new texture is created on every call. The bitmap must be fully drawn before this
 			// point, because the texture is a snapshot of it.
+			if (this.fontImage != null) this.fontImage.Dispose();
 			this.fontImage = Texture.FromBitmap(this.device, this.fontbitmap, Usage.None, Pool.Managed);
 		}
 
@@ -94,6 +98,8 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 					// The source is scaled to fill the whole square, so its aspect ratio is not
 					// kept.
 					graphics.DrawImage(bitmap, new Rectangle(0, 0, width, width), new Rectangle(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);
+					graphics.Dispose();
+					bitmap.Dispose();
 					// This mask keeps RGB untouched and ANDs alpha bitwise with grassColor, rather
 					// than scaling it. Opaque 255 & 120 gives 120, but 200 & 120 gives 72.
 					int num = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
@@ -202,9 +208,8 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 						// The menu is two screen-space triangles (Transformed, Rhw 1) with UV
 						// 0..1, so the whole texture maps onto the menu rectangle.
 						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
-						// Re-opening an already open menu uses a fixed alpha of 120, while a first
-						// open uses grassColor.
-						int num4 = Color.FromArgb(120, 255, 255, 255).ToArgb();
+						// Re-opening an already open menu uses grassColor, as a first open does.
+						int num4 = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
 						array[0].X = (float)(this.location.X + this.size.Width);
 						array[0].Y = (float)this.location.Y;
 						array[0].Z = 0.5f;
@@ -455,8 +460,8 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 						GraphicsStream graphicsStream = this.meshBuffer.Lock(0, 0, LockFlags.None);
 						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
 						// Here grassColor is read as a percentage: 40 gives 40*255/100 = 102.
-						// Values above 100 give more than 255, which Color.FromArgb rejects.
-						int num4 = Color.FromArgb(this.grassColor * 255 / 100, 255, 255, 255).ToArgb();
+						// Values above 100, such as the default 120, count as 100.
+						int num4 = Color.FromArgb(Math.Min(this.grassColor, 100) * 255 / 100, 255, 255, 255).ToArgb();
 						array[0].X = (float)(this.location.X + this.size.Width);
 						array[0].Y = (float)this.location.Y;
 						array[0].Z = 0.5f;
@@ -579,7 +584,7 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 						}
 						GraphicsStream graphicsStream = this.meshBuffer.Lock(0, 0, LockFlags.None);
 						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
-						int num4 = Color.FromArgb(this.grassColor * 255 / 100, 255, 255, 255).ToArgb();
+						int num4 = Color.FromArgb(Math.Min(this.grassColor, 100) * 255 / 100, 255, 255, 255).ToArgb();
 						array[0].X = (float)(this.location.X + this.size.Width);
 						array[0].Y = (float)this.location.Y;
 						array[0].Z = 0.5f;
