@@ -9,7 +9,9 @@ public class DesktopTests
 	[Fact]
 	public void DesktopItemsBecomeLinksAndIconsOnTheGrid()
 	{
-		using (World w = new World())
+		World.FreshDesktops();
+		Directory.CreateDirectory(Path.Combine(World.Desktop, ".hidden"));
+		using (World w = new World(false))
 		{
 			string user = Path.Combine(World.Data, "screen", "users", SystemInformation.UserName);
 			string[] links = Directory.GetFiles(Path.Combine(user, "links")).Select(Path.GetFileName).OrderBy(n => n).ToArray();

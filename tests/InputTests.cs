@@ -56,6 +56,7 @@ public class MoveTests
 			float x = note.point.X;
 			w.Drag(MouseButtons.Left, p, new Point(p.X + 60, p.Y));
 			Assert.True(note.point.X > x + 5);
+			Assert.InRange(w.At(note).X, p.X + 59, p.X + 61);
 			Assert.Equal(new[] { "note" }, w.Selected);
 
 			p = w.At(note);

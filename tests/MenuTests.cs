@@ -26,6 +26,28 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void EachEntryIsDrawnInTheRowThatPicksIt()
+	{
+		using (World w = new World())
+		{
+			Point p = w.At(w.Icon("note"));
+			w.Click(MouseButtons.Left, p);
+			w.Click(MouseButtons.Right, p);
+			ContexMenus menu = w.OpenMenu;
+			Bitmap text = (Bitmap)typeof(ContexMenus).GetField("fontbitmap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(menu);
+			// the bitmap is stretched over the menu's rows, so row i covers its i-th share
+			for (int i = 0; i < menu.len; i++)
+			{
+				int ink = 0;
+				for (int y = 256 * i / menu.len; y < 256 * (i + 1) / menu.len; y++)
+					for (int x = 0; x < 256; x++)
+						if (text.GetPixel(x, y).A > 0) ink++;
+				Assert.True(ink > 0, "row " + i);
+			}
+		}
+	}
+
+	[Fact]
 	public void DeleteRemovesIconLinkPictureAndDesktopItem()
 	{
 		using (World w = new World())
@@ -60,6 +82,10 @@ public class MenuTests
 			string folder = Path.Combine(World.Desktop, "folderA");
 			Assert.True((File.GetAttributes(folder) & FileAttributes.ReadOnly) != 0);
 			Assert.True(per.IsDisposed);
+			w.IconMenuPick("folderA", "属性");
+			per = Application.OpenForms.OfType<FileProper>().Single();
+			Assert.True(per.checkBox1.Checked);
+			per.Close();
 			File.SetAttributes(folder, FileAttributes.Normal);
 		}
 	}

@@ -128,7 +128,7 @@ public class Desktop
    /// <summary>
    /// A bitmap, when given, takes priority over the path. When both are null the current texture is
    /// disposed and cleared, and this throws if there is none yet. All exceptions are swallowed, so
-   /// a failed load can leave mouseBackTexture already disposed.
+   /// a failed load from a path leaves no texture.
    /// </summary>
    internal void loadMouseDragTexture(string pa,Bitmap mak){
    	try
@@ -140,6 +140,7 @@ public class Desktop
    		}else if(pa!=null){
 	   		if(mouseBackTexture != null)
 	   			mouseBackTexture.Dispose();
+	   		mouseBackTexture=null;
 		   	Bitmap bmp1=new Bitmap(pa);
 		   	//调整黑色及其附近颜色透明
 		   	bmp1.MakeTransparent(System.Drawing.Color.Black);
@@ -148,7 +149,7 @@ public class Desktop
 				for (int j=0; j<bmp1.Height; j++) 
 				{
 					Color c1=bmp1.GetPixel(i,j);
-						bmp1.SetPixel(i,j,Color.FromArgb(100, c1.R, c1.G, c1.B));
+						bmp1.SetPixel(i,j,Color.FromArgb(Math.Min((int)c1.A, 100), c1.R, c1.G, c1.B));
 				}
 			}
 		   	
@@ -300,6 +301,8 @@ public class Desktop
 					indexPoint++;
 				}
 	   		}
+			mGraphics.Dispose();
+			bmp.Dispose();
 		}
 	}
    }
@@ -354,6 +357,8 @@ public class Desktop
 				bmp.Save(fs,System.Drawing.Imaging.ImageFormat.Jpeg);
 			}
 			fs.Close();
+			mGraphics.Dispose();
+			bmp.Dispose();
 		}
 		sysIcons();
 		if(System.IO.Directory.Exists(userPath))
@@ -555,7 +560,7 @@ public class Desktop
 				int r=as1.IndexOf(",");
 				if (r>-1){
 					string c2 = as1.Substring(r+ 1);
-					string d = as1.Substring(0,r);
+					string d = as1.Substring(0,r).Trim('"');
 					int b2 = int.Parse(c2);
 					value=ExtractIcon(this.mat.Handle.ToInt32(),d,b2);
 					icon = System.Drawing.Icon.FromHandle((System.IntPtr)value);
@@ -1082,9 +1087,9 @@ public class Desktop
 			Microsoft.DirectX.Vector3 vv = new Microsoft.DirectX.Vector3();
 			//射线方向向量单位化乘距离=源点到交点的向量，从而求得交点为：
 		    Microsoft.DirectX.Vector3 v3 = Microsoft.DirectX.Vector3.Normalize(vecDir);
-		    // Dist is measured along the ray, so the direction is normalised before scaling. This
-		    // gives the hit point as origin + unit direction × distance.
-		    vv = v3 * iinfo.Dist + vecOrigin;
+		    // Dist is in units of the ray's own direction, so the hit point is origin + direction ×
+		    // Dist.
+		    vv = vecDir * iinfo.Dist + vecOrigin;
 		    
 			if(types == 1)
 			    oldMove = vv;		//oldMove后面主要用来辅助鼠标的动画效果
@@ -1352,6 +1357,7 @@ public class Desktop
 	                icon1.point = (Microsoft.DirectX.Vector3)ScreenPoint[iconList.Count];
                     iconList.Add(icon1);
                 }
+				font.Dispose();
 	        }
 	   	}catch(Exception ex)
         {}
@@ -1516,9 +1522,9 @@ public class Desktop
 					creatTime=System.IO.File.GetLastAccessTime(link);
 					creatTime=creatTime.Date;
 					per.textBox7.Text=creatTime.ToString();
-					if(System.IO.File.GetAttributes(link)==System.IO.FileAttributes.ReadOnly)
+					if((System.IO.File.GetAttributes(link)&System.IO.FileAttributes.ReadOnly)!=0)
 						per.checkBox1.Checked=true;
-					if(System.IO.File.GetAttributes(link)==System.IO.FileAttributes.Hidden)
+					if((System.IO.File.GetAttributes(link)&System.IO.FileAttributes.Hidden)!=0)
 						per.checkBox2.Checked=true;
 					if(System.IO.File.GetAttributes(link)==System.IO.FileAttributes.Normal)
 						per.checkBox3.Checked=true;
@@ -1626,7 +1632,7 @@ public class Desktop
 			int index=0;
 			for (int i = 0; i < Alldir; i++)
 			{
-				if(System.IO.File.GetAttributes(tempdesk[i])!=System.IO.FileAttributes.Hidden)
+				if((System.IO.File.GetAttributes(tempdesk[i])&System.IO.FileAttributes.Hidden)==0)
 				{
 					index=tempdesk[i].LastIndexOfAny(@"\/".ToCharArray());
 					if (index > -1)
@@ -1641,7 +1647,7 @@ public class Desktop
 			int index1=0;
 			for (int i = 0; i < Alldir; i++)
 			{
-				if(System.IO.File.GetAttributes(tempdeskfile[i])!=System.IO.FileAttributes.Hidden)
+				if((System.IO.File.GetAttributes(tempdeskfile[i])&System.IO.FileAttributes.Hidden)==0)
 				{
 					if(tempdeskfile[i].EndsWith(".lnk")){
 	                	// The source link is cleared to Normal before copying, which changes the
@@ -1668,7 +1674,7 @@ public class Desktop
 			int append=0;
 			for (int i = 0; i < Alldir; i++)
 			{
-				if(System.IO.File.GetAttributes(tempdesk[i])!=System.IO.FileAttributes.Hidden)
+				if((System.IO.File.GetAttributes(tempdesk[i])&System.IO.FileAttributes.Hidden)==0)
 				{
 					append=tempdesk[i].LastIndexOfAny(@"\/".ToCharArray());
 					if (append > -1)
@@ -1683,7 +1689,7 @@ public class Desktop
 			int append1=0;
 			for (int i = 0; i < Alldir; i++)
 			{
-				if(System.IO.File.GetAttributes(tempdeskfile[i])!=System.IO.FileAttributes.Hidden)
+				if((System.IO.File.GetAttributes(tempdeskfile[i])&System.IO.FileAttributes.Hidden)==0)
 				{
 					if(tempdeskfile[i].EndsWith(".lnk")){
 	                	System.IO.File.SetAttributes(tempdeskfile[i], System.IO.FileAttributes.Normal);

@@ -86,6 +86,7 @@ public class Icon3d
             // Any failure in reading or conversion makes the method return false instead of
             // throwing.
             this.meshTextures = Texture.FromBitmap(desk.device, b, 0, Pool.Managed);
+            g.Dispose(); b.Dispose(); image.Dispose();
         }
         catch (Exception)
         {

@@ -119,13 +119,13 @@ namespace Microsoft.DirectX.Direct3D
             return Intersect(rayPos, rayDir, out info);
         }
 
-        // Nearest hit in front of the origin; triangles are hit from both sides.
+        // Nearest hit in front of the origin; triangles are hit from both sides. Dist is in units of
+        // rayDir's own length: the hit is rayPos + rayDir * Dist.
         public bool Intersect(Vector3 rayPos, Vector3 rayDir, out IntersectInformation closestHit)
         {
             closestHit = new IntersectInformation();
             bool hit = false;
-            Vector3 n = Vector3.Normalize(rayDir);
-            double[] d = { n.X, n.Y, n.Z };
+            double[] d = { rayDir.X, rayDir.Y, rayDir.Z };
             for (int f = 0; f * 3 < indices.Length; f++)
             {
                 Vector3 a = vertices[indices[f * 3]];

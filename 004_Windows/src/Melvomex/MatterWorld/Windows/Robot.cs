@@ -127,6 +127,7 @@ namespace Melvomex.MatterWorld.Windows
                     }
                     catch (Exception) { }
                 }
+                br.Close();
             }
             return m;
         }
