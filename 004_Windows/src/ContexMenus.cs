@@ -66,7 +66,6 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 			int num = text.Length;
 			int x = 20;
 			int num2 = 2;
-			int num3 = 6;
 			SolidBrush brush = new SolidBrush(c);
 			for (int i = 0; i < num; i++)
 			{

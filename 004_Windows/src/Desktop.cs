@@ -1085,8 +1085,8 @@ public class Desktop
 		if (b)
 		{
 			Microsoft.DirectX.Vector3 vv = new Microsoft.DirectX.Vector3();
-			//射线方向向量单位化乘距离=源点到交点的向量，从而求得交点为：
-		    Microsoft.DirectX.Vector3 v3 = Microsoft.DirectX.Vector3.Normalize(vecDir);
+			//射线方向向量乘距离=源点到交点的向量，从而求得交点为：
+		    Microsoft.DirectX.Vector3 v3;
 		    // Dist is in units of the ray's own direction, so the hit point is origin + direction ×
 		    // Dist.
 		    vv = vecDir * iinfo.Dist + vecOrigin;
