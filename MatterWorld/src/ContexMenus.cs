@@ -63,15 +63,15 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 			graphics.SmoothingMode = SmoothingMode.AntiAlias;
 			graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
 			graphics.TextContrast = 0;
-			int num = text.Length;
+			int count = text.Length;
 			int x = 20;
-			int num2 = 2;
+			int top = 2;
 			SolidBrush brush = new SolidBrush(c);
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				// The bitmap is stretched over len rows of per.Height, so row i is drawn at its
 				// share of the 256 pixels: with five rows, row 2 sits at y = 104, on screen 40.
-				graphics.DrawString(text[i], this.font, brush, (float)x, (float)(i * 256 / num + num2), StringFormat.GenericTypographic);
+				graphics.DrawString(text[i], this.font, brush, (float)x, (float)(i * 256 / count + top), StringFormat.GenericTypographic);
 			}
 			brush.Dispose();
 			graphics.Dispose();
@@ -101,15 +101,15 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 					bitmap.Dispose();
 					// This mask keeps RGB untouched and ANDs alpha bitwise with grassColor, rather
 					// than scaling it. Opaque 255 & 120 gives 120, but 200 & 120 gives 72.
-					int num = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
-					int num2 = 0;
+					int mask = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
+					int argb = 0;
 					for (int i = 0; i < width; i += 1)
 					{
 						for (int j = 0; j < width; j += 1)
 						{
-							num2 = this.back.GetPixel(i, j).ToArgb();
-							num2 &= num;
-							this.back.SetPixel(i, j, Color.FromArgb(num2));
+							argb = this.back.GetPixel(i, j).ToArgb();
+							argb &= mask;
+							this.back.SetPixel(i, j, Color.FromArgb(argb));
 						}
 					}
 					this.backImage = Texture.FromBitmap(this.device, this.back, Usage.None, Pool.Managed);
@@ -121,7 +121,6 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 			}
 			catch (Exception)
 			{
-				string text = "错误";
 			}
 		}
 
@@ -134,8 +133,7 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 			set
 			{
 				// The alpha is always forced to 120, whatever alpha the caller passed.
-				Color color = value;
-				this.backColor = Color.FromArgb(120, color);
+				this.backColor = Color.FromArgb(120, value);
 			}
 		}
 
@@ -162,8 +160,8 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 			string result = null;
 			if (this.device != null)
 			{
-				int num = x0 - this.location.X;
-				int num2 = y0 - this.location.Y;
+				int offsetX = x0 - this.location.X;
+				int offsetY = y0 - this.location.Y;
 				if (this.show)
 				{
 					if (bu == MouseButtons.Left)
@@ -171,12 +169,12 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 						// The bounds are strict, so a click exactly on the left or top edge counts
 						// as outside. An outside left click still closes the menu and returns
 						// null.
-						if (num > 0 && num < this.size.Width && num2 > 0 && num2 < this.size.Height * this.len)
+						if (offsetX > 0 && offsetX < this.size.Width && offsetY > 0 && offsetY < this.size.Height * this.len)
 						{
 							// The row is the offset divided by the row height. With Height 20, an
 							// offset of 45 gives row 2.
-							int num3 = num2 / this.size.Height;
-							result = this.menus[num3];
+							int row = offsetY / this.size.Height;
+							result = this.menus[row];
 						}
 						this.show = false;
 						this.selected = -1;
@@ -208,47 +206,47 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 						// 0..1, so the whole texture maps onto the menu rectangle.
 						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
 						// Re-opening an already open menu uses grassColor, as a first open does.
-						int num4 = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
+						int color = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
 						array[0].X = (float)(this.location.X + this.size.Width);
 						array[0].Y = (float)this.location.Y;
 						array[0].Z = 0.5f;
 						array[0].Rhw = 1f;
-						array[0].Color = num4;
+						array[0].Color = color;
 						array[0].Tu = 1f;
 						array[0].Tv = 0f;
 						array[1].X = (float)(this.location.X + this.size.Width);
 						array[1].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[1].Z = 0.5f;
 						array[1].Rhw = 1f;
-						array[1].Color = num4;
+						array[1].Color = color;
 						array[1].Tu = 1f;
 						array[1].Tv = 1f;
 						array[2].X = (float)this.location.X;
 						array[2].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[2].Z = 0.5f;
 						array[2].Rhw = 1f;
-						array[2].Color = num4;
+						array[2].Color = color;
 						array[2].Tu = 0f;
 						array[2].Tv = 1f;
 						array[3].X = (float)(this.location.X + this.size.Width);
 						array[3].Y = (float)this.location.Y;
 						array[3].Z = 0.5f;
 						array[3].Rhw = 1f;
-						array[3].Color = num4;
+						array[3].Color = color;
 						array[3].Tu = 1f;
 						array[3].Tv = 0f;
 						array[4].X = (float)this.location.X;
 						array[4].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[4].Z = 0.5f;
 						array[4].Rhw = 1f;
-						array[4].Color = num4;
+						array[4].Color = color;
 						array[4].Tu = 0f;
 						array[4].Tv = 1f;
 						array[5].X = (float)this.location.X;
 						array[5].Y = (float)this.location.Y;
 						array[5].Z = 0.5f;
 						array[5].Rhw = 1f;
-						array[5].Color = num4;
+						array[5].Color = color;
 						array[5].Tu = 0f;
 						array[5].Tv = 0f;
 						graphicsStream.Write(array);
@@ -257,53 +255,53 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 					}
 					else
 					{
-						if (num > 0 && num < this.size.Width && num2 > 0 && num2 < this.size.Height * this.len)
+						if (offsetX > 0 && offsetX < this.size.Width && offsetY > 0 && offsetY < this.size.Height * this.len)
 						{
-							int num3 = num2 / this.size.Height;
+							int row = offsetY / this.size.Height;
 							// The highlight buffer is rewritten only when the hovered row changes,
 							// not on every mouse move.
-							if (num3 != this.selected)
+							if (row != this.selected)
 							{
-								int num5 = this.size.Height * (num3 + 1);
-								int num6 = this.size.Height * num3;
+								int bottom = this.size.Height * (row + 1);
+								int top = this.size.Height * row;
 								GraphicsStream graphicsStream = this.vertexBuffer.Lock(0, 0, LockFlags.None);
 								CustomVertex.TransformedColored[] array = new CustomVertex.TransformedColored[6];
 								// This highlight uses backColor, whose alpha ColorValue fixes at
 								// 120. showDeskMenu uses focuColor instead.
-								int num4 = this.backColor.ToArgb();
+								int color = this.backColor.ToArgb();
 								array[0].X = (float)(this.location.X + this.size.Width);
-								array[0].Y = (float)(this.location.Y + num6);
+								array[0].Y = (float)(this.location.Y + top);
 								array[0].Z = 0.5f;
 								array[0].Rhw = 1f;
-								array[0].Color = num4;
+								array[0].Color = color;
 								array[1].X = (float)(this.location.X + this.size.Width);
-								array[1].Y = (float)(this.location.Y + num5);
+								array[1].Y = (float)(this.location.Y + bottom);
 								array[1].Z = 0.5f;
 								array[1].Rhw = 1f;
-								array[1].Color = num4;
+								array[1].Color = color;
 								array[2].X = (float)this.location.X;
-								array[2].Y = (float)(this.location.Y + num5);
+								array[2].Y = (float)(this.location.Y + bottom);
 								array[2].Z = 0.5f;
 								array[2].Rhw = 1f;
-								array[2].Color = num4;
+								array[2].Color = color;
 								array[3].X = (float)(this.location.X + this.size.Width);
-								array[3].Y = (float)(this.location.Y + num6);
+								array[3].Y = (float)(this.location.Y + top);
 								array[3].Z = 0.5f;
 								array[3].Rhw = 1f;
-								array[3].Color = num4;
+								array[3].Color = color;
 								array[4].X = (float)this.location.X;
-								array[4].Y = (float)(this.location.Y + num5);
+								array[4].Y = (float)(this.location.Y + bottom);
 								array[4].Z = 0.5f;
 								array[4].Rhw = 1f;
-								array[4].Color = num4;
+								array[4].Color = color;
 								array[5].X = (float)this.location.X;
-								array[5].Y = (float)(this.location.Y + num6);
+								array[5].Y = (float)(this.location.Y + top);
 								array[5].Z = 0.5f;
 								array[5].Rhw = 1f;
-								array[5].Color = num4;
+								array[5].Color = color;
 								graphicsStream.Write(array);
 								this.vertexBuffer.Unlock();
-								this.selected = num3;
+								this.selected = row;
 							}
 						}
 						else
@@ -338,47 +336,47 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 						}
 						GraphicsStream graphicsStream = this.meshBuffer.Lock(0, 0, LockFlags.None);
 						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
-						int num4 = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
+						int color = Color.FromArgb(this.grassColor, 255, 255, 255).ToArgb();
 						array[0].X = (float)(this.location.X + this.size.Width);
 						array[0].Y = (float)this.location.Y;
 						array[0].Z = 0.5f;
 						array[0].Rhw = 1f;
-						array[0].Color = num4;
+						array[0].Color = color;
 						array[0].Tu = 1f;
 						array[0].Tv = 0f;
 						array[1].X = (float)(this.location.X + this.size.Width);
 						array[1].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[1].Z = 0.5f;
 						array[1].Rhw = 1f;
-						array[1].Color = num4;
+						array[1].Color = color;
 						array[1].Tu = 1f;
 						array[1].Tv = 1f;
 						array[2].X = (float)this.location.X;
 						array[2].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[2].Z = 0.5f;
 						array[2].Rhw = 1f;
-						array[2].Color = num4;
+						array[2].Color = color;
 						array[2].Tu = 0f;
 						array[2].Tv = 1f;
 						array[3].X = (float)(this.location.X + this.size.Width);
 						array[3].Y = (float)this.location.Y;
 						array[3].Z = 0.5f;
 						array[3].Rhw = 1f;
-						array[3].Color = num4;
+						array[3].Color = color;
 						array[3].Tu = 1f;
 						array[3].Tv = 0f;
 						array[4].X = (float)this.location.X;
 						array[4].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[4].Z = 0.5f;
 						array[4].Rhw = 1f;
-						array[4].Color = num4;
+						array[4].Color = color;
 						array[4].Tu = 0f;
 						array[4].Tv = 1f;
 						array[5].X = (float)this.location.X;
 						array[5].Y = (float)this.location.Y;
 						array[5].Z = 0.5f;
 						array[5].Rhw = 1f;
-						array[5].Color = num4;
+						array[5].Color = color;
 						array[5].Tu = 0f;
 						array[5].Tv = 0f;
 						graphicsStream.Write(array);
@@ -423,16 +421,16 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 			string result = null;
 			if (this.device != null)
 			{
-				int num = x0 - this.location.X;
-				int num2 = y0 - this.location.Y;
+				int offsetX = x0 - this.location.X;
+				int offsetY = y0 - this.location.Y;
 				if (this.show)
 				{
 					if (bu == MouseButtons.Left)
 					{
-						if (num > 0 && num < this.size.Width && num2 > 0 && num2 < this.size.Height * this.len)
+						if (offsetX > 0 && offsetX < this.size.Width && offsetY > 0 && offsetY < this.size.Height * this.len)
 						{
-							int num3 = num2 / this.size.Height;
-							result = this.menus[num3];
+							int row = offsetY / this.size.Height;
+							result = this.menus[row];
 						}
 						this.show = false;
 						this.selected = -1;
@@ -460,47 +458,47 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
 						// Here grassColor is read as a percentage: 40 gives 40*255/100 = 102.
 						// Values above 100, such as the default 120, count as 100.
-						int num4 = Color.FromArgb(Math.Min(this.grassColor, 100) * 255 / 100, 255, 255, 255).ToArgb();
+						int color = Color.FromArgb(Math.Min(this.grassColor, 100) * 255 / 100, 255, 255, 255).ToArgb();
 						array[0].X = (float)(this.location.X + this.size.Width);
 						array[0].Y = (float)this.location.Y;
 						array[0].Z = 0.5f;
 						array[0].Rhw = 1f;
-						array[0].Color = num4;
+						array[0].Color = color;
 						array[0].Tu = 1f;
 						array[0].Tv = 0f;
 						array[1].X = (float)(this.location.X + this.size.Width);
 						array[1].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[1].Z = 0.5f;
 						array[1].Rhw = 1f;
-						array[1].Color = num4;
+						array[1].Color = color;
 						array[1].Tu = 1f;
 						array[1].Tv = 1f;
 						array[2].X = (float)this.location.X;
 						array[2].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[2].Z = 0.5f;
 						array[2].Rhw = 1f;
-						array[2].Color = num4;
+						array[2].Color = color;
 						array[2].Tu = 0f;
 						array[2].Tv = 1f;
 						array[3].X = (float)(this.location.X + this.size.Width);
 						array[3].Y = (float)this.location.Y;
 						array[3].Z = 0.5f;
 						array[3].Rhw = 1f;
-						array[3].Color = num4;
+						array[3].Color = color;
 						array[3].Tu = 1f;
 						array[3].Tv = 0f;
 						array[4].X = (float)this.location.X;
 						array[4].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[4].Z = 0.5f;
 						array[4].Rhw = 1f;
-						array[4].Color = num4;
+						array[4].Color = color;
 						array[4].Tu = 0f;
 						array[4].Tv = 1f;
 						array[5].X = (float)this.location.X;
 						array[5].Y = (float)this.location.Y;
 						array[5].Z = 0.5f;
 						array[5].Rhw = 1f;
-						array[5].Color = num4;
+						array[5].Color = color;
 						array[5].Tu = 0f;
 						array[5].Tv = 0f;
 						graphicsStream.Write(array);
@@ -509,49 +507,49 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 					}
 					else
 					{
-						if (num > 0 && num < this.size.Width && num2 > 0 && num2 < this.size.Height * this.len)
+						if (offsetX > 0 && offsetX < this.size.Width && offsetY > 0 && offsetY < this.size.Height * this.len)
 						{
-							int num3 = num2 / this.size.Height;
-							if (num3 != this.selected)
+							int row = offsetY / this.size.Height;
+							if (row != this.selected)
 							{
-								int num5 = this.size.Height * (num3 + 1);
-								int num6 = this.size.Height * num3;
+								int bottom = this.size.Height * (row + 1);
+								int top = this.size.Height * row;
 								GraphicsStream graphicsStream = this.vertexBuffer.Lock(0, 0, LockFlags.None);
 								CustomVertex.TransformedColored[] array = new CustomVertex.TransformedColored[6];
-								int num4 = this.focuColor.ToArgb();
+								int color = this.focuColor.ToArgb();
 								array[0].X = (float)(this.location.X + this.size.Width);
-								array[0].Y = (float)(this.location.Y + num6);
+								array[0].Y = (float)(this.location.Y + top);
 								array[0].Z = 0.5f;
 								array[0].Rhw = 1f;
-								array[0].Color = num4;
+								array[0].Color = color;
 								array[1].X = (float)(this.location.X + this.size.Width);
-								array[1].Y = (float)(this.location.Y + num5);
+								array[1].Y = (float)(this.location.Y + bottom);
 								array[1].Z = 0.5f;
 								array[1].Rhw = 1f;
-								array[1].Color = num4;
+								array[1].Color = color;
 								array[2].X = (float)this.location.X;
-								array[2].Y = (float)(this.location.Y + num5);
+								array[2].Y = (float)(this.location.Y + bottom);
 								array[2].Z = 0.5f;
 								array[2].Rhw = 1f;
-								array[2].Color = num4;
+								array[2].Color = color;
 								array[3].X = (float)(this.location.X + this.size.Width);
-								array[3].Y = (float)(this.location.Y + num6);
+								array[3].Y = (float)(this.location.Y + top);
 								array[3].Z = 0.5f;
 								array[3].Rhw = 1f;
-								array[3].Color = num4;
+								array[3].Color = color;
 								array[4].X = (float)this.location.X;
-								array[4].Y = (float)(this.location.Y + num5);
+								array[4].Y = (float)(this.location.Y + bottom);
 								array[4].Z = 0.5f;
 								array[4].Rhw = 1f;
-								array[4].Color = num4;
+								array[4].Color = color;
 								array[5].X = (float)this.location.X;
-								array[5].Y = (float)(this.location.Y + num6);
+								array[5].Y = (float)(this.location.Y + top);
 								array[5].Z = 0.5f;
 								array[5].Rhw = 1f;
-								array[5].Color = num4;
+								array[5].Color = color;
 								graphicsStream.Write(array);
 								this.vertexBuffer.Unlock();
-								this.selected = num3;
+								this.selected = row;
 							}
 						}
 						else
@@ -583,47 +581,47 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 						}
 						GraphicsStream graphicsStream = this.meshBuffer.Lock(0, 0, LockFlags.None);
 						CustomVertex.TransformedColoredTextured[] array = new CustomVertex.TransformedColoredTextured[6];
-						int num4 = Color.FromArgb(Math.Min(this.grassColor, 100) * 255 / 100, 255, 255, 255).ToArgb();
+						int color = Color.FromArgb(Math.Min(this.grassColor, 100) * 255 / 100, 255, 255, 255).ToArgb();
 						array[0].X = (float)(this.location.X + this.size.Width);
 						array[0].Y = (float)this.location.Y;
 						array[0].Z = 0.5f;
 						array[0].Rhw = 1f;
-						array[0].Color = num4;
+						array[0].Color = color;
 						array[0].Tu = 1f;
 						array[0].Tv = 0f;
 						array[1].X = (float)(this.location.X + this.size.Width);
 						array[1].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[1].Z = 0.5f;
 						array[1].Rhw = 1f;
-						array[1].Color = num4;
+						array[1].Color = color;
 						array[1].Tu = 1f;
 						array[1].Tv = 1f;
 						array[2].X = (float)this.location.X;
 						array[2].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[2].Z = 0.5f;
 						array[2].Rhw = 1f;
-						array[2].Color = num4;
+						array[2].Color = color;
 						array[2].Tu = 0f;
 						array[2].Tv = 1f;
 						array[3].X = (float)(this.location.X + this.size.Width);
 						array[3].Y = (float)this.location.Y;
 						array[3].Z = 0.5f;
 						array[3].Rhw = 1f;
-						array[3].Color = num4;
+						array[3].Color = color;
 						array[3].Tu = 1f;
 						array[3].Tv = 0f;
 						array[4].X = (float)this.location.X;
 						array[4].Y = (float)(this.location.Y + this.size.Height * this.len);
 						array[4].Z = 0.5f;
 						array[4].Rhw = 1f;
-						array[4].Color = num4;
+						array[4].Color = color;
 						array[4].Tu = 0f;
 						array[4].Tv = 1f;
 						array[5].X = (float)this.location.X;
 						array[5].Y = (float)this.location.Y;
 						array[5].Z = 0.5f;
 						array[5].Rhw = 1f;
-						array[5].Color = num4;
+						array[5].Color = color;
 						array[5].Tu = 0f;
 						array[5].Tv = 0f;
 						graphicsStream.Write(array);
@@ -648,37 +646,37 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 				CustomVertex.TransformedColored[] array = new CustomVertex.TransformedColored[6];
 				// The drag fill keeps focuColor's RGB with alpha fixed at 50, so the scene shows
 				// through.
-				int num = Color.FromArgb(50, this.focuColor).ToArgb();
+				int color = Color.FromArgb(50, this.focuColor).ToArgb();
 				array[0].X = (float)x2;
 				array[0].Y = (float)y1;
 				array[0].Z = 0.5f;
 				array[0].Rhw = 1f;
-				array[0].Color = num;
+				array[0].Color = color;
 				array[1].X = (float)x2;
 				array[1].Y = (float)y2;
 				array[1].Z = 0.5f;
 				array[1].Rhw = 1f;
-				array[1].Color = num;
+				array[1].Color = color;
 				array[2].X = (float)x1;
 				array[2].Y = (float)y2;
 				array[2].Z = 0.5f;
 				array[2].Rhw = 1f;
-				array[2].Color = num;
+				array[2].Color = color;
 				array[3].X = (float)x2;
 				array[3].Y = (float)y1;
 				array[3].Z = 0.5f;
 				array[3].Rhw = 1f;
-				array[3].Color = num;
+				array[3].Color = color;
 				array[4].X = (float)x1;
 				array[4].Y = (float)y2;
 				array[4].Z = 0.5f;
 				array[4].Rhw = 1f;
-				array[4].Color = num;
+				array[4].Color = color;
 				array[5].X = (float)x1;
 				array[5].Y = (float)y1;
 				array[5].Z = 0.5f;
 				array[5].Rhw = 1f;
-				array[5].Color = num;
+				array[5].Color = color;
 				graphicsStream.Write(array);
 				this.dragBuffer.Unlock();
 			}
