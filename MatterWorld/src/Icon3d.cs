@@ -101,10 +101,9 @@ public class Icon3d
     public void FrameMove(Matrix xy)
     {
        
-        // 0x200000 is the value MouseButtons.Right has, so drag rotation follows the right button
-        // only; Messages stores the button, and mouseType 2 clears it to zero, which ends the
-        // drag.
-        if ((int)this.mouse == 0x200000)
+        // Drag rotation follows the right button only; Messages stores the button, and mouseType 2
+        // clears it to None, which ends the drag.
+        if (this.mouse == MouseButtons.Right)
         {
 
             float anglefactor = 1f;
@@ -114,8 +113,8 @@ public class Icon3d
             // Rotation is the drag distance divided by the back buffer size, so dragging across
             // the full width turns the icon -6 radians about Y, and the full height turns it -5
             // radians about X.
-            Matrix matX = Matrix.RotationY((float)(-6 * Xangle / (desk.presentParams.BackBufferWidth)));
-            Matrix matY = Matrix.RotationX((float)(-5 * Yangle / (desk.presentParams.BackBufferHeight)));
+            Matrix matX = Matrix.RotationY(-6 * Xangle / desk.presentParams.BackBufferWidth);
+            Matrix matY = Matrix.RotationX(-5 * Yangle / desk.presentParams.BackBufferHeight);
             // Multiplication order is rotate about X, then about Y, then translate to point, then
             // apply xy. Swapping these would orbit the icon around the origin instead of turning
             // it in place.
@@ -147,8 +146,8 @@ public class Icon3d
         {
             // With no drag and no keys, the last drag angles are reapplied, so the icon keeps the
             // pose from the end of the drag.
-            Matrix matX = Matrix.RotationY((float)(-6 * Xangle / (desk.presentParams.BackBufferWidth)));
-            Matrix matY = Matrix.RotationX((float)(-5 * Yangle / (desk.presentParams.BackBufferHeight)));
+            Matrix matX = Matrix.RotationY(-6 * Xangle / desk.presentParams.BackBufferWidth);
+            Matrix matY = Matrix.RotationX(-5 * Yangle / desk.presentParams.BackBufferHeight);
 
             matX = Matrix.Multiply(matY, matX);
             Matrix matTranslation = Matrix.Translation(point);
@@ -188,16 +187,16 @@ public class Icon3d
         float px = near * ty / tz;
         float halfDistToPlane = near * (float)Math.Tan(fieldOfView / 2);
 
-        float tox1 = (px * (float)y0) / halfDistToPlane;
+        float offsetY = (px * y0) / halfDistToPlane;
 
         float px1 = near * tx / tz;
         // x0 / y0 is the aspect ratio, for example 400/300 for an 800x600 buffer.
-        float halfDistToPlane1 = halfDistToPlane * (float)(x0 / y0);
+        float halfDistToPlane1 = halfDistToPlane * (x0 / y0);
 
-        float to2 = (px1 * (float)x0) / halfDistToPlane1;
+        float offsetX = (px1 * x0) / halfDistToPlane1;
 
-        this.tox = (int)(x0 + to2);
-        this.toy = (int)(y0 - tox1);
+        this.tox = (int)(x0 + offsetX);
+        this.toy = (int)(y0 - offsetY);
     }
     /// <summary>
     /// draw
@@ -239,13 +238,13 @@ public class Icon3d
         if (mouseType == 0)
         {
 
-            // 0x100000 is the value MouseButtons.Left has. It updates the same fields as the right
-            // button, but FrameMove only rotates on right.
-            if ((int)bu == (int)0x100000)
+            // The left button updates the same fields as the right button, but FrameMove only
+            // rotates on right.
+            if (bu == MouseButtons.Left)
             {
                 this.x = xk; this.y = yk;
             }
-            else if ((int)bu == (int)0x200000)
+            else if (bu == MouseButtons.Right)
             {
                 this.x = xk; this.y = yk;
             }
@@ -253,13 +252,13 @@ public class Icon3d
         else if (mouseType == 1)
         {
 
-            if ((int)bu == (int)0x100000)
+            if (bu == MouseButtons.Left)
             {
                 // mouseType 1 records where the press started, so the angle starts at zero.
                 x0 = xk; y0 = yk;
                 y = yk; x = xk;
             }
-            else if ((int)bu == (int)0x200000)
+            else if (bu == MouseButtons.Right)
             {
                 x0 = xk; y0 = yk;
                 y = yk; x = xk;
@@ -267,8 +266,8 @@ public class Icon3d
         }
         else if (mouseType == 2)
         {
-            keys = (Keys)0;
-            mouse = (MouseButtons)0;
+            keys = Keys.None;
+            mouse = MouseButtons.None;
         }
         else if (mouseType == 3)
         {
