@@ -79,18 +79,16 @@ public class Desktop
 	internal void LoadFonts(String fontName)
 	{
 		int fontHeight,pixelSize;
-		int DPI=90,fontSize=9;
+		int LOGPIXELSY=90,fontSize=9;
 		using(System.Drawing.Graphics g = this.cont.CreateGraphics())
 		{
-			IntPtr Handle = g.GetHdc();
-			// Passes the value in the DPI local (90) as the GetDeviceCaps index, and the result is
-			// taken as pixels per inch.
-			pixelSize = GetDeviceCaps((IntPtr) Handle, DPI);
-			g.ReleaseHdc(Handle);
+			IntPtr hdc = g.GetHdc();
+			pixelSize = GetDeviceCaps(hdc, LOGPIXELSY);
+			g.ReleaseHdc(hdc);
 		}
         // Converts a point size to a negative Direct3D font height, meaning character height in
         // pixels. At 9 points and 96 pixels per inch this gives -(9*96/72) = -12.
-        fontHeight=-((int)fontSize*pixelSize/72);
+        fontHeight=-(fontSize*pixelSize/72);
         firstFont = new Microsoft.DirectX.Direct3D.Font(device, fontHeight,
             0, FontWeight.Bold, 0, false, CharacterSet.Default,
             Precision.Default, FontQuality.Default,
@@ -130,18 +128,18 @@ public class Desktop
    /// disposed and cleared, and this throws if there is none yet. All exceptions are swallowed, so
    /// a failed load from a path leaves no texture.
    /// </summary>
-   internal void loadMouseDragTexture(string pa,Bitmap mak){
+   internal void loadMouseDragTexture(string path,Bitmap bitmap){
    	try
    	{
-   		if(mak!=null){
+   		if(bitmap!=null){
    			if(mouseBackTexture != null)
 	   			mouseBackTexture.Dispose();
-	   		mouseBackTexture = Texture.FromBitmap(device,mak, Usage.None, Pool.Managed);
-   		}else if(pa!=null){
+	   		mouseBackTexture = Texture.FromBitmap(device,bitmap, Usage.None, Pool.Managed);
+   		}else if(path!=null){
 	   		if(mouseBackTexture != null)
 	   			mouseBackTexture.Dispose();
 	   		mouseBackTexture=null;
-		   	Bitmap bmp1=new Bitmap(pa);
+		   	Bitmap bmp1=new Bitmap(path);
 		   	//调整黑色及其附近颜色透明
 		   	bmp1.MakeTransparent(System.Drawing.Color.Black);
 		   	for (int i=0; i<bmp1.Width; i++) 
@@ -174,15 +172,15 @@ public class Desktop
    		iconMesh=null;
    	}
    	iconMaterial=null;
-  	ExtendedMaterial[] adjacencyBuffer = null;
+  	ExtendedMaterial[] materials = null;
   	string ico=desktopDir + @"\screen\meshicon";
    	//加载模板类模型
 	string name1 = ico + @"\default.x";
-	iconMesh = Mesh.FromFile(name1, MeshFlags.SystemMemory, device, out adjacencyBuffer);
-	iconMaterial = new Microsoft.DirectX.Direct3D.Material[adjacencyBuffer.Length];
-	for (int i = 0; i < adjacencyBuffer.Length; i++)
+	iconMesh = Mesh.FromFile(name1, MeshFlags.SystemMemory, device, out materials);
+	iconMaterial = new Microsoft.DirectX.Direct3D.Material[materials.Length];
+	for (int i = 0; i < materials.Length; i++)
 	{
-		iconMaterial[i] = adjacencyBuffer[i].Material3D;
+		iconMaterial[i] = materials[i].Material3D;
 		// Ambient is copied from Diffuse so that the gray ambient render state set in draw lights
 		// each subset in its own colour.
 		iconMaterial[i].Ambient = iconMaterial[i].Diffuse;
@@ -192,28 +190,28 @@ public class Desktop
    /// 加载图标模板类模型（文件夹）
    /// </summary>
    /// <param name="mat">桌面对象</param>
-   internal void steup(DesktopWorld mat)
+   internal void setup(DesktopWorld mat)
    {
    	this.mat=mat;
-   	ExtendedMaterial[] adjacencyBuffer = null;
+   	ExtendedMaterial[] materials = null;
    	string ico=desktopDir + @"\screen\meshicon";
    	//加载模板类模型
 	string name1 = ico + @"\default.x";
-	iconMesh = Mesh.FromFile(name1, MeshFlags.SystemMemory, device, out adjacencyBuffer);
-	iconMaterial = new Microsoft.DirectX.Direct3D.Material[adjacencyBuffer.Length];
-	for (int i = 0; i < adjacencyBuffer.Length; i++)
+	iconMesh = Mesh.FromFile(name1, MeshFlags.SystemMemory, device, out materials);
+	iconMaterial = new Microsoft.DirectX.Direct3D.Material[materials.Length];
+	for (int i = 0; i < materials.Length; i++)
 	{
-		iconMaterial[i] = adjacencyBuffer[i].Material3D;
+		iconMaterial[i] = materials[i].Material3D;
 		iconMaterial[i].Ambient = iconMaterial[i].Diffuse;
 	}
 	//加载图标鼠标效果
-	adjacencyBuffer=null;
+	materials=null;
 	string mou1 = desktopDir + @"\mouse\mouse.x";
-	mouseMesh = Mesh.FromFile(mou1, MeshFlags.SystemMemory, device, out adjacencyBuffer);
-	mouseMaterial = new Microsoft.DirectX.Direct3D.Material[adjacencyBuffer.Length];
-	for (int i = 0; i < adjacencyBuffer.Length; i++)
+	mouseMesh = Mesh.FromFile(mou1, MeshFlags.SystemMemory, device, out materials);
+	mouseMaterial = new Microsoft.DirectX.Direct3D.Material[materials.Length];
+	for (int i = 0; i < materials.Length; i++)
 	{
-		mouseMaterial[i] = adjacencyBuffer[i].Material3D;
+		mouseMaterial[i] = materials[i].Material3D;
 		mouseMaterial[i].Ambient = mouseMaterial[i].Diffuse;
 	}
 
@@ -317,9 +315,8 @@ public class Desktop
    		ShowIcons = true;
 		screenActive = true;
 		//清空图标列表和位置列表，重新创建新的图标列表和位置列表
-		ArrayList iconList1 = new ArrayList();
 		ScreenPoint.Clear();
-		iconList = iconList1;
+		iconList = new ArrayList();
 		//清空上次被选择的图标集合
 		iconsSelects.Clear();
 		//创建当前登录用户的桌面图标目录和快捷方式的目录
@@ -400,19 +397,16 @@ public class Desktop
 			Microsoft.Win32.RegistryKey HKLM = Microsoft.Win32.Registry.LocalMachine;
 			Microsoft.Win32.RegistryKey explorer = HKLM.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
 			//获取所有用户桌面的文件夹目录名称
-			string desk=(string)explorer.GetValue("Common Desktop");
-			allUserWindowdesk=desk;
+			allUserWindowdesk=(string)explorer.GetValue("Common Desktop");
 			
 			
 			
 			Microsoft.Win32.RegistryKey HKCU = Microsoft.Win32.Registry.CurrentUser;
 			Microsoft.Win32.RegistryKey desktop = HKCU.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
 			//获取当前用户桌面的文件夹目录名称
-			desk=(string)desktop.GetValue("Desktop");
-			currentUserdesk=desk;
+			currentUserdesk=(string)desktop.GetValue("Desktop");
 			//获取my doument的文件夹目录名称
-			desk=(string)desktop.GetValue("Personal");
-			myDoument=desk;
+			myDoument=(string)desktop.GetValue("Personal");
 		}
 		//创建 当前登录用户的桌面图标目录和快捷方式的目录
 		string userName=System.Windows.Forms.SystemInformation.UserName;
@@ -502,14 +496,14 @@ public class Desktop
 			int f=pathName.LastIndexOf("\\");
 			if(f>-1)
 			Iname = pathName.Substring(f+1,po-f-1);
-			string i=System.IO.Path.GetFullPath(pa);
+			string location=System.IO.Path.GetFullPath(pa);
 			int value=0;
-			if(i[0]=='"')//快捷方式指向ico的设计
+			if(location[0]=='"')//快捷方式指向ico的设计
 			{
-				int r=i.IndexOf(",");
+				int r=location.IndexOf(",");
 				if (r>-1){
-					string c = i.Substring(r + 1);
-					string d = i.Substring(0,r);
+					string c = location.Substring(r + 1);
+					string d = location.Substring(0,r);
 					int b2 = int.Parse(c);
 					value=ExtractIcon(this.mat.Handle.ToInt32(),d,b2);
 					icon = System.Drawing.Icon.FromHandle((System.IntPtr)value); 
@@ -517,10 +511,10 @@ public class Desktop
 			}
 			else
 			{
-				int r=i.IndexOf(",");
+				int r=location.IndexOf(",");
 				if (r>-1){
-					string c = i.Substring(r+ 1);
-					string d = i.Substring(0,r);
+					string c = location.Substring(r+ 1);
+					string d = location.Substring(0,r);
 					int b2 = int.Parse(c);
 					value=ExtractIcon(this.mat.Handle.ToInt32(),d,b2);
 					icon = System.Drawing.Icon.FromHandle((System.IntPtr)value); 
@@ -546,7 +540,6 @@ public class Desktop
 			
 			Microsoft.Win32.RegistryKey pFileRoot=Microsoft.Win32.Registry.ClassesRoot;
 			Microsoft.Win32.RegistryKey pTypeReg=pFileRoot.OpenSubKey(c);
-			string[] tt=pTypeReg.GetValueNames();
 			
 			string as1=(string)pTypeReg.GetValue("");
 			Microsoft.Win32.RegistryKey pToDoReg=pFileRoot.OpenSubKey(as1);
@@ -768,19 +761,18 @@ public class Desktop
 		if (ShowIcons)
 		{
 			//渲染前一些设置
-			float num = ((float)device.PresentationParameters.BackBufferWidth) / ((float)device.PresentationParameters.BackBufferHeight);
-			device.Transform.Projection = Matrix.PerspectiveFovLH(0.7853982f, num, 1f, 5000f);
+			float aspect = (float)device.PresentationParameters.BackBufferWidth / device.PresentationParameters.BackBufferHeight;
+			device.Transform.Projection = Matrix.PerspectiveFovLH(0.7853982f, aspect, 1f, 5000f);
 			
 			// The texture stage operations and the view matrix are saved here and restored at the
 			// end, so other renderers sharing the device see their own state.
-			TextureOperation op1=device.TextureState[0].ColorOperation;
-			TextureOperation op2=device.TextureState[0].AlphaOperation;
+			TextureOperation colorOperation=device.TextureState[0].ColorOperation;
+			TextureOperation alphaOperation=device.TextureState[0].AlphaOperation;
 			
-			Matrix matrix9 = device.GetTransform(TransformType.View);
+			Matrix oldView = device.GetTransform(TransformType.View);
 			view = Matrix.LookAtLH(new Vector3(viewX, viewY, 0f), new Vector3(viewX, viewY, 1f), new Vector3(0f, 1f, 0f));
 			device.RenderState.ZBufferEnable = Zable;
 			device.SetTransform(TransformType.View, view);
-			TextureStates texs = device.TextureState;
 			int count = iconList.Count;
 			device.RenderState.AlphaBlendEnable = true;
 			device.RenderState.Ambient = System.Drawing.Color.Gray;
@@ -788,11 +780,10 @@ public class Desktop
 			device.RenderState.DestinationBlend = Blend.InvSourceAlpha;
 			for (int i = 0; i < count; i++)
 			{
-				Icon3d icon2 = (Icon3d)iconList[i];
-				icon2.draw();
+				Icon3d icon = (Icon3d)iconList[i];
+				icon.draw();
 			}
 			//渲染外部的相关辅助设备
-			VertexFormats vertexFormats=device.VertexFormat;
 			device.SetTexture(0,mouseBackTexture);
 			// mouseplay equal to -1 draws the selection rectangle. Values 0 to 4 play one
 			// click-effect frame each with additive blending. A value of 5 returns to -1.
@@ -813,9 +804,9 @@ public class Desktop
 			
 			device.RenderState.ZBufferEnable = true;
 			//设置回去
-			device.SetTransform(TransformType.View, matrix9);
-			device.TextureState[0].ColorOperation=op1;
-			device.TextureState[0].AlphaOperation=op2;
+			device.SetTransform(TransformType.View, oldView);
+			device.TextureState[0].ColorOperation=colorOperation;
+			device.TextureState[0].AlphaOperation=alphaOperation;
 		}
 	}
 	/// <summary>
@@ -827,56 +818,56 @@ public class Desktop
 	/// <param name="yy2">移动鼠标Y取值</param>
 	internal void MouseDrag(int xx1,int yy1,int xx2,int yy2)
 	{
-		int num = Math.Min(xx1, xx2);
-		int num2 = Math.Max(xx1, xx2);
-		int num3 = Math.Min(yy1, yy2);
-		int num4 = Math.Max(yy1, yy2);
+		int left = Math.Min(xx1, xx2);
+		int right = Math.Max(xx1, xx2);
+		int top = Math.Min(yy1, yy2);
+		int bottom = Math.Max(yy1, yy2);
 		if (this.screenActive && dragshow)
 		{
 			GraphicsStream stream = dragBuffer.Lock(0, 0, LockFlags.None);
 			CustomVertex.TransformedColoredTextured[] data = new CustomVertex.TransformedColoredTextured[6];
 			// The colour is yellow at alpha 50, so the selection box is mostly see-through.
-			int num5 = System.Drawing.Color.FromArgb(50,System.Drawing.Color.Yellow).ToArgb();
-			data[0].X = (float) num2;
-            data[0].Y = (float) num3;
+			int color = System.Drawing.Color.FromArgb(50,System.Drawing.Color.Yellow).ToArgb();
+			data[0].X = right;
+            data[0].Y = top;
             data[0].Z = 0.5f;
             data[0].Rhw = 1f;
-            data[0].Color = num5;
+            data[0].Color = color;
             data[0].Tu = 1f;
             data[0].Tv = 0f;
-            data[1].X = (float) num2;
-            data[1].Y = (float) num4;
+            data[1].X = right;
+            data[1].Y = bottom;
             data[1].Z = 0.5f;
             data[1].Rhw = 1f;
-            data[1].Color = num5;
+            data[1].Color = color;
             data[1].Tu = 1f;
             data[1].Tv = 1f;
-            data[2].X = (float) num;
-            data[2].Y = (float) num4;
+            data[2].X = left;
+            data[2].Y = bottom;
             data[2].Z = 0.5f;
             data[2].Rhw = 1f;
-            data[2].Color = num5;
+            data[2].Color = color;
             data[2].Tu = 0f;
             data[2].Tv = 1f;
-            data[3].X = (float) num2;
-            data[3].Y = (float) num3;
+            data[3].X = right;
+            data[3].Y = top;
             data[3].Z = 0.5f;
             data[3].Rhw = 1f;
-            data[3].Color = num5;
+            data[3].Color = color;
             data[3].Tu = 1f;
             data[3].Tv = 0f;
-            data[4].X = (float) num;
-            data[4].Y = (float) num4;
+            data[4].X = left;
+            data[4].Y = bottom;
             data[4].Z = 0.5f;
             data[4].Rhw = 1f;
-            data[4].Color = num5;
+            data[4].Color = color;
             data[4].Tu = 0f;
             data[4].Tv = 1f;
-            data[5].X = (float) num;
-            data[5].Y = (float) num3;
+            data[5].X = left;
+            data[5].Y = top;
             data[5].Z = 0.5f;
             data[5].Rhw = 1f;
-            data[5].Color = num5;
+            data[5].Color = color;
             data[5].Tu = 0f;
             data[5].Tv = 0f;
 			stream.Write(data);
@@ -914,7 +905,7 @@ public class Desktop
 		}
 		else if (this.ShowIcons)
 		{
-			float num;
+			float dy;
 			if (mouseType == 0)
 			{
 				if (bu.Equals(MouseButtons.Left))
@@ -948,12 +939,12 @@ public class Desktop
 						if (this.iconsSelects.Count == 0)
 						{
 							//可以改变桌面位置
-							num = this.y - this.y0;
-							float num1 = this.x - this.x0;
-							if (Math.Abs(num) < Math.Abs(num1))
-								this.pageZ += num1;
+							dy = this.y - this.y0;
+							float dx = this.x - this.x0;
+							if (Math.Abs(dy) < Math.Abs(dx))
+								this.pageZ += dx;
 							else
-								this.pageZ += num;
+								this.pageZ += dy;
 						}
 						if (this.pageZ < 10f)
 							this.pageZ = 10f;
@@ -989,9 +980,9 @@ public class Desktop
                 this.MouseDrag(0, 0, 0, 0);
                 this.dragshow=false;
 			}
-			int num3 = this.iconsSelects.Count;
+			int count = this.iconsSelects.Count;
 			// Each selected icon also gets the raw message so it can react on its own.
-			for (int i = 0; i < num3; i++)
+			for (int i = 0; i < count; i++)
 			{
 				Icon3d icon = (Icon3d)this.iconsSelects[i];
 				icon.Messages(key, bu, xk, yk, keyType, mouseType);
@@ -1038,7 +1029,7 @@ public class Desktop
 			vecOrigin.Y =  worldView.M42;
 			vecOrigin.Z =  worldView.M43;
 
-			if(iconMesh.Intersect(vecOrigin, (Microsoft.DirectX.Vector3)vecDir))
+			if(iconMesh.Intersect(vecOrigin, vecDir))
 			{
 				value=false;
 				break;
@@ -1075,14 +1066,13 @@ public class Desktop
 		
 		
 		Microsoft.DirectX.Direct3D.IntersectInformation iinfo = new Microsoft.DirectX.Direct3D.IntersectInformation();
-		bool b = false;
+		bool hit = false;
 		try
 		{
-			b = this.screenMesh.Intersect(new Microsoft.DirectX.Vector3 (vecOrigin.X, vecOrigin.Y, vecOrigin.Z), 
-		                     new Microsoft.DirectX.Vector3 (vecDir.X,vecDir.Y,vecDir.Z), out iinfo);
+			hit = this.screenMesh.Intersect(vecOrigin, vecDir, out iinfo);
 		}catch(Exception ex)
 		{}
-		if (b)
+		if (hit)
 		{
 			Microsoft.DirectX.Vector3 vv = new Microsoft.DirectX.Vector3();
 			//射线方向向量乘距离=源点到交点的向量，从而求得交点为：
@@ -1154,9 +1144,9 @@ public class Desktop
 		        	string alink=(string)arr.GetValue(i);
 		            if (System.IO.File.Exists(alink))
 		            {
-		                int ddsf = alink.LastIndexOfAny(@"\/".ToCharArray());
-		                if (ddsf > 0)
-		                    fileName = alink.Substring(ddsf + 1);
+		                int slash = alink.LastIndexOfAny(@"\/".ToCharArray());
+		                if (slash > 0)
+		                    fileName = alink.Substring(slash + 1);
 		                srcPath = this.currentUserdesk + @"\" +fileName;
 		                // Up to 50 "Copy_" prefixes are tried to avoid a name clash. After that
 		                // the last name is overwritten, because Copy overwrites.
@@ -1175,10 +1165,10 @@ public class Desktop
 		                    
 		                System.IO.File.Copy(alink, srcPath, true);
 		                System.IO.File.SetAttributes(srcPath, System.IO.FileAttributes.Normal);
-		                ddsf = srcPath.LastIndexOf(@"\");
+		                slash = srcPath.LastIndexOf(@"\");
 		                index = srcPath.LastIndexOf(".");
-		                if (ddsf > 0 && index > -1)
-		                    fileName = srcPath.Substring(ddsf + 1, index - ddsf - 1) + ".lnk";
+		                if (slash > 0 && index > -1)
+		                    fileName = srcPath.Substring(slash + 1, index - slash - 1) + ".lnk";
 						//创建指向该文件的快捷方式
 		                this.createLink(srcPath, this.userLinkPath + fileName);
 		
@@ -1201,11 +1191,11 @@ public class Desktop
 		            else if (System.IO.Directory.Exists(alink))//文件夹
 		            {
 		                #region Travalldir()
-		                int ddsf = alink.LastIndexOfAny(@"\/".ToCharArray());
-		                if (ddsf > -1)
+		                int slash = alink.LastIndexOfAny(@"\/".ToCharArray());
+		                if (slash > -1)
 		                {
 		                    // The "Copy_" prefix goes before the folder's own name.
-		                    fileName = alink.Substring(ddsf + 1);
+		                    fileName = alink.Substring(slash + 1);
 		                    srcPath = currentUserdesk + @"\" + fileName;
 	                        for (int d = 0; d < 50; d++)
 	                        {
@@ -1221,9 +1211,9 @@ public class Desktop
 	
 							// Contents go under the new folder, renamed or not.
 							copyto(alink, srcPath + @"\", alink.Length + 1);
-	                        ddsf = srcPath.LastIndexOf(@"\");
-	                        if (ddsf > 0)
-	                            fileName = srcPath.Substring(ddsf + 1) + ".lnk";
+	                        slash = srcPath.LastIndexOf(@"\");
+	                        if (slash > 0)
+	                            fileName = srcPath.Substring(slash + 1) + ".lnk";
 	                        //创建指向该文件的快捷方式
 	                        this.createLink(srcPath, this.userLinkPath + fileName);
 	
@@ -1257,9 +1247,9 @@ public class Desktop
 			        	string alink=(string)arr.GetValue(i);
 			            if (System.IO.File.Exists(alink))
 			            {
-			                int ddsf = alink.LastIndexOfAny(@"\/".ToCharArray());
-			                if (ddsf > 0)
-			                    fileName = alink.Substring(ddsf + 1);
+			                int slash = alink.LastIndexOfAny(@"\/".ToCharArray());
+			                if (slash > 0)
+			                    fileName = alink.Substring(slash + 1);
 			                srcPath = this.currentUserdesk + @"\" +fileName;
 		                    for (int j = 0; j < 50; j++)
 		                    {
@@ -1275,10 +1265,10 @@ public class Desktop
 		                    }
 			                System.IO.File.Copy(alink, srcPath, true);
 			                System.IO.File.SetAttributes(srcPath, System.IO.FileAttributes.Normal);
-			                ddsf = srcPath.LastIndexOf(@"\");
+			                slash = srcPath.LastIndexOf(@"\");
 			                index = srcPath.LastIndexOf(".");
-			                if (ddsf > 0 && index > -1)
-			                    fileName = srcPath.Substring(ddsf + 1, index - ddsf - 1) + ".lnk";
+			                if (slash > 0 && index > -1)
+			                    fileName = srcPath.Substring(slash + 1, index - slash - 1) + ".lnk";
 			
 			                this.createLink(srcPath, this.userLinkPath + fileName);
 			
@@ -1299,10 +1289,10 @@ public class Desktop
 			            else if (System.IO.Directory.Exists(alink))//文件夹
 			            {
 			                #region Travalldir()
-			                int ddsf = alink.LastIndexOfAny(@"\/".ToCharArray());
-			                if (ddsf > -1)
+			                int slash = alink.LastIndexOfAny(@"\/".ToCharArray());
+			                if (slash > -1)
 			                {
-			                    fileName = alink.Substring(ddsf + 1);
+			                    fileName = alink.Substring(slash + 1);
 			                    srcPath = currentUserdesk + @"\" + fileName;
 		                        for (int d = 0; d < 50; d++)
 		                        {
@@ -1317,9 +1307,9 @@ public class Desktop
 		                        System.IO.Directory.CreateDirectory(srcPath);
 		
 								copyto(alink, srcPath + @"\", alink.Length + 1);
-		                        ddsf = srcPath.LastIndexOf(@"\");
-		                        if (ddsf > 0)
-		                            fileName = srcPath.Substring(ddsf + 1) + ".lnk";
+		                        slash = srcPath.LastIndexOf(@"\");
+		                        if (slash > 0)
+		                            fileName = srcPath.Substring(slash + 1) + ".lnk";
 		                        //创建指向该文件的快捷方式
 		                        this.createLink(srcPath, this.userLinkPath + fileName);
 		
@@ -1419,24 +1409,24 @@ public class Desktop
 	{
 		//删除图标从该桌面的图标列表中和相关位置信息重构一下
 		int length=iconList.Count;
-		ArrayList iconList1=new ArrayList(length);
-		ArrayList iconList2=new ArrayList(length);
+		ArrayList kept=new ArrayList(length);
+		ArrayList removed=new ArrayList(length);
 		for (int i = 0; i < length; i++)
 		{
 			Icon3d icon = (Icon3d)iconList[i];
 			if (!icon.Selected)
-				iconList1.Add(icon);
+				kept.Add(icon);
 			else
-				iconList2.Add(icon);
+				removed.Add(icon);
 		}
-		iconList = iconList1;
+		iconList = kept;
 		//更新位置
 		lineIcon();
 		//删除对应关系
-		length = iconList2.Count;
+		length = removed.Count;
 		for (int i = 0; i < length; i++)
 		{
-			Icon3d icon = (Icon3d)iconList2[i];
+			Icon3d icon = (Icon3d)removed[i];
 			string link = null;
 			try
 			{
@@ -1553,15 +1543,15 @@ public class Desktop
 	/// </summary>
 	public void CreateDir()
     {
-		string bb = null;
+		string dirPath = null;
 		bool flag = false;
-		string dfname=null;
+		string dirName=null;
 		for (int i = 0; i < 200; i++)
 		{
 			//创建一个新的名字，若已经存在就创建一下个名字为止防止创建名字重复
-			dfname="新文件夹" + i.ToString();
-			bb =this.currentUserdesk+ @"\" + dfname;
-			if (!System.IO.Directory.Exists(bb))
+			dirName="新文件夹" + i.ToString();
+			dirPath =this.currentUserdesk+ @"\" + dirName;
+			if (!System.IO.Directory.Exists(dirPath))
 			{
 				flag = true;
 				break;
@@ -1570,9 +1560,9 @@ public class Desktop
 		//创建成功与否的结果，在界面要有所反应
 		if (flag)
 		{
-			System.IO.Directory.CreateDirectory(bb);
-			string fileName = this.userLinkPath + dfname + ".lnk";
-        	createLink(bb, fileName);
+			System.IO.Directory.CreateDirectory(dirPath);
+			string fileName = this.userLinkPath + dirName + ".lnk";
+        	createLink(dirPath, fileName);
         	
 			Bitmap bmp=new Bitmap(32, 32);
 			System.Drawing.Graphics mGraphics = System.Drawing.Graphics.FromImage(bmp); 
@@ -1671,22 +1661,22 @@ public class Desktop
 			tempdesk=System.IO.Directory.GetDirectories(currentUserdesk);
 			tempdeskfile=System.IO.Directory.GetFiles(currentUserdesk);
 			Alldir=tempdesk.Length;
-			int append=0;
+			int index=0;
 			for (int i = 0; i < Alldir; i++)
 			{
 				if((System.IO.File.GetAttributes(tempdesk[i])&System.IO.FileAttributes.Hidden)==0)
 				{
-					append=tempdesk[i].LastIndexOfAny(@"\/".ToCharArray());
-					if (append > -1)
+					index=tempdesk[i].LastIndexOfAny(@"\/".ToCharArray());
+					if (index > -1)
 					{
 						//快捷方式放置的位置
-						lablePath = userLinkPath + tempdesk[i].Substring(append+1);
+						lablePath = userLinkPath + tempdesk[i].Substring(index+1);
 	                    createLink(tempdesk[i], lablePath);
 					}
 				}
 			}
 			Alldir=tempdeskfile.Length;
-			int append1=0;
+			int index1=0;
 			for (int i = 0; i < Alldir; i++)
 			{
 				if((System.IO.File.GetAttributes(tempdeskfile[i])&System.IO.FileAttributes.Hidden)==0)
@@ -1697,10 +1687,9 @@ public class Desktop
 						System.IO.File.Copy(tempdeskfile[i], lablePath, true);
 	                }else{
 	                	lablePath = userLinkPath + System.IO.Path.GetFileName(tempdeskfile[i]);
-						append1 = lablePath.LastIndexOf(".");
-						if (append1 > -1)
-							lablePath = lablePath.Substring(0, append1) + ".lnk";
-	                    createLink(tempdeskfile[i], lablePath);
+						index1 = lablePath.LastIndexOf(".");
+						if (index1 > -1)
+							lablePath = lablePath.Substring(0, index1) + ".lnk";
 	                    createLink(tempdeskfile[i], lablePath);
 	                }
 				}
@@ -1766,13 +1755,13 @@ public class Desktop
 		for (int i = 0; i < length; i++)//获得所有当前选择的图标的名字，原始的
 		{
 			Icon3d icon = (Icon3d)iconsSelects[i];
-			string dfname = icon.linkName;//要执行脚本的名称.快捷方式lnk名字
-			if (dfname != null)
+			string linkName = icon.linkName;//要执行脚本的名称.快捷方式lnk名字
+			if (linkName != null)
 			{
 				try
 				{
 					System.Diagnostics.Process process = new System.Diagnostics.Process();
-					process.StartInfo.FileName=dfname;
+					process.StartInfo.FileName=linkName;
 					process.Start();
 				}
 				catch (Exception ex)
@@ -1830,7 +1819,7 @@ public class Desktop
     /// <summary>
     /// 退出桌面程序
     /// </summary>
-	public void exiting(string wat)
+	public void exiting(string word)
     {
         if (this.notifyIcon1 != null)
         {
@@ -1844,10 +1833,10 @@ public class Desktop
 		
 		try
 		{
-			string mat=Application.StartupPath + @"\desktop3d\ExitDesktopWorld.exe";
+			string exitProgram=Application.StartupPath + @"\desktop3d\ExitDesktopWorld.exe";
 			System.Diagnostics.Process process = new System.Diagnostics.Process();
-			process.StartInfo.FileName=mat;
-			process.StartInfo.Arguments=wat;
+			process.StartInfo.FileName=exitProgram;
+			process.StartInfo.Arguments=word;
 			process.Start();
 		}
 		catch (Exception ex)

@@ -36,7 +36,7 @@ public class GraphicsClass : DesktopWorld
 		desk = new Desktop(device, presentParams, cont);
 		desk.notifyIcon1 = buynow.notifyIcon1;
 		desk.ver = 1;
-		desk.steup(this);
+		desk.setup(this);
 		desk.set3dIcons();
 		iconMenu = NewMenu(new string[] { "打开", "复制", "删除", "属性", "更改图标" });
 		deskMenu = NewMenu(new string[] { "粘贴", "新建文件夹", "排列图标", "刷新", "定时器", "重新启动", "注销", "重启电脑", "关机", "退出" });
