@@ -13,10 +13,10 @@ namespace ExitDesktopWorld
 	public class Form1 : System.Windows.Forms.Form
 	{
 		private System.ComponentModel.Container components = null;
-		private System.Threading.Thread the;
+		private System.Threading.Thread worker;
 		private string mima;
-		private string wat;
-		public Form1(string types)
+		private string word;
+		public Form1(string word)
 		{
 			//
 			// Windows 窗体设计器支持所必需的
@@ -24,7 +24,7 @@ namespace ExitDesktopWorld
 			InitializeComponent();
 
 			// Set before starts(), because the worker thread reads it later in stops().
-			wat=types;
+			this.word=word;
 			starts();
 		}
 
@@ -93,17 +93,17 @@ namespace ExitDesktopWorld
 			
 			// Every process with this name is killed. Each failure is ignored so the remaining
 			// ones are still tried.
-			Process[] pps=Process.GetProcessesByName("MatterWorld");
+			Process[] processes=Process.GetProcessesByName("MatterWorld");
 
            try
 		   {
-		      if(pps.Length>0)
+		      if(processes.Length>0)
 			  {
-			    for(int i=0;i<pps.Length;i++)
+			    for(int i=0;i<processes.Length;i++)
 				{
 				  try
 				  {
-				   pps[i].Kill();
+				   processes[i].Kill();
 				  }
 				   catch(Exception)
 				  {
@@ -122,15 +122,15 @@ namespace ExitDesktopWorld
 			// The work runs off the UI thread so the constructor returns and Application.Run can
 			// begin; it reaches the form through Invoke, which needs the form's handle.
 			CreateHandle();
-			the = new System.Threading.Thread(new System.Threading.ThreadStart(runs));
-			the.Start();
+			worker = new System.Threading.Thread(new System.Threading.ThreadStart(runs));
+			worker.Start();
 		}
 		public void stops()
 		{
 			
 			// "退出" only quits. An unrecognised word also launches no helper and just exits after
 			// the pause.
-			if(wat!="退出")
+			if(word!="退出")
 			{
 				try
 				{
@@ -139,7 +139,7 @@ namespace ExitDesktopWorld
 				catch(Exception)
 				{
 				}
-				if(wat=="关机")
+				if(word=="关机")
 				{
 					Process p=new Process();
 					try
@@ -153,7 +153,7 @@ namespace ExitDesktopWorld
 					}
 						
 				}
-                 else if(wat=="注销")
+                 else if(word=="注销")
 				{
 					// Log-off starts the helper with no arguments, unlike the shutdown and restart
 					// cases.
@@ -169,7 +169,7 @@ namespace ExitDesktopWorld
 					}
 						
 				}
-				else if(wat=="重启电脑")
+				else if(word=="重启电脑")
 				{
 					Process p=new Process();
 					try
