@@ -39,9 +39,8 @@ namespace Melvomex.MatterWorld.Windows
                             graphics.buynow.timer1.Enabled=false;
                         }
                     }
-                    catch (System.Exception p)
+                    catch (System.Exception)
                     {
-                        string t = p.Message;
                     }
 
                     try
@@ -55,9 +54,8 @@ namespace Melvomex.MatterWorld.Windows
                         System.Windows.Forms.Application.Exit();
 
                     }
-                    catch (System.Exception p)
+                    catch (System.Exception)
                     {
-                        string t = p.Message;
                     }
 
                 }
@@ -70,52 +68,46 @@ namespace Melvomex.MatterWorld.Windows
         {
             try
             {
-                MainClass app = new MainClass();
+                new MainClass();
             }
-            catch (System.Exception er)
+            catch (System.Exception)
             {
-                string t = er.Message;
-                t = "";
             }
         }
 
         public bool check()
         {
             bool ok = false;
-            System.DateTime f = DateTime.Now;
-            Int64 now = f.Ticks / 10000000;
+            Int64 now = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
             System.Threading.Thread.Sleep(1500);
-            System.Diagnostics.Process[] p1 = System.Diagnostics.Process.GetProcessesByName("MatterWorld");
-            if (p1 != null)
-                if (p1.Length > 1)
+            System.Diagnostics.Process[] processes = System.Diagnostics.Process.GetProcessesByName("MatterWorld");
+            if (processes != null)
+                if (processes.Length > 1)
                 {
                     two = true;
                     ok = true;
                     try
                     {
-                        if (p1.Length > 0)
+                        if (processes.Length > 0)
                         {
-                            for (int i = 0; i < p1.Length; i++)
+                            for (int i = 0; i < processes.Length; i++)
                             {
-                                System.DateTime d2 = p1[i].StartTime;
-                                Int64 start = d2.Ticks / 10000000;
+                                Int64 start = processes[i].StartTime.Ticks / TimeSpan.TicksPerSecond;
                                 if (now - start > 10)
                                 {
                                     try
                                     {
-                                        p1[i].Kill();
+                                        processes[i].Kill();
                                     }
-                                    catch (System.Exception e)
+                                    catch (System.Exception)
                                     {
-                                        string erRoot = e.Message;
                                     }
                                 }
                             }
                         }
                     }
-                    catch (System.Exception e)
+                    catch (System.Exception)
                     {
-                        string erRoot = e.Message;
                     }
                 }
                 else
