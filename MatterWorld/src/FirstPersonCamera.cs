@@ -173,7 +173,7 @@ public class CFirstPersonCamera : CBaseCamera
 		    // Shifting mm below m_fFacing makes dif lie in [0, 2*PI), so dif < PI picks the
 		    // shorter way round.
 		    if (moveStep > m_fFacing) {
-		        mm = (float) ((float)mm - Math.PI*2);
+		        mm = (float)(mm - Math.PI*2);
 		    }
 		    float dif = m_fFacing - mm;
 		    if (dif < Math.PI) {
@@ -284,7 +284,7 @@ public class CFirstPersonCamera : CBaseCamera
     }
     public Vector3 GetWorldAhead() 
     { 
-        return new Vector3( m_mCameraWorld.M31, m_mCameraWorld.M32, m_mCameraWorld.M33); ;
+        return new Vector3( m_mCameraWorld.M31, m_mCameraWorld.M32, m_mCameraWorld.M33);
     }
     public Vector3 GetEyePt() 
     {  

@@ -226,8 +226,7 @@ namespace Melvomex.MatterWorld.Windows
             m[1] = to;
             m[2] = canto;
 
-            Vector3 ve = (Vector3)methodGetpov.Invoke(instance, m);
-            return ve;
+            return (Vector3)methodGetpov.Invoke(instance, m);
         }
         public void RightMenu(string types)
         {
@@ -238,8 +237,7 @@ namespace Melvomex.MatterWorld.Windows
 
         public string[] getRithtMenu()
         {
-            string[] type = (string[])ProperType2.Invoke(instance, null);
-            return type;
+            return (string[])ProperType2.Invoke(instance, null);
         }
         public void CameraMessages(int hWnd, int uMsg, int wParam, int lParam, int x, int y)
         {
@@ -255,15 +253,13 @@ namespace Melvomex.MatterWorld.Windows
 
         public string[] select(System.Windows.Forms.MouseButtons bu,int mx, int my, int mx2, int my2)
         {
-            string[] es = null;
             object[] a = new object[5];
             a[0] = bu;
             a[1] = mx;
             a[2] = my;
             a[3] = mx2;
             a[4] = my2;
-            es = (string[])pick.Invoke(instance, a);
-            return es;
+            return (string[])pick.Invoke(instance, a);
         }
         public void ShowBorder(bool sh) { 
             object[]h=new object[1];
