@@ -392,7 +392,7 @@ using Blend = Microsoft.DirectX.Direct3D.Blend;
 		/// This returns the currently highlighted entry and closes the menu. If nothing is
 		/// highlighted, it returns null but still closes it.
 		/// </summary>
-		internal string getMemuFock()
+		internal string getMenuFocus()
 		{
 			string result = null;
 			if (this.device != null && this.show)

@@ -27,7 +27,7 @@ public class Desktop
 	private string allUserWindowdesk;				//allUser桌面的路径
 	private string currentUserdesk;					//当前用户桌面的路径
 	
-	private string myDoument;						//我的文档的路径
+	private string myDocument;						//我的文档的路径
 	#endregion
 	
 	#region
@@ -406,7 +406,7 @@ public class Desktop
 			//获取当前用户桌面的文件夹目录名称
 			currentUserdesk=(string)desktop.GetValue("Desktop");
 			//获取my doument的文件夹目录名称
-			myDoument=(string)desktop.GetValue("Personal");
+			myDocument=(string)desktop.GetValue("Personal");
 		}
 		//创建 当前登录用户的桌面图标目录和快捷方式的目录
 		string userName=System.Windows.Forms.SystemInformation.UserName;
@@ -896,7 +896,7 @@ public class Desktop
 			this.LocationTo(1);
 			if (mouseType > 5)
 				this.screenActive = true;
-			else if (this.deskLostFock(bu, xk, yk))
+			else if (this.deskLostFocus(bu, xk, yk))
 				this.screenActive = false;
 			else if(this.ShowIcons)
 				setRuns();
@@ -934,7 +934,7 @@ public class Desktop
 					this.y = yk;
 					// Shift with a right drag over empty space zooms by the larger mouse axis.
 					// pageZ is kept between 10 and 1000.
-					if (this.deskLostFock(bu, xk, yk) && (keys==Keys.ShiftKey))
+					if (this.deskLostFocus(bu, xk, yk) && (keys==Keys.ShiftKey))
 					{
 						if (this.iconsSelects.Count == 0)
 						{
@@ -996,7 +996,7 @@ public class Desktop
 	/// <param name="xx">鼠标的位置X</param>
 	/// <param name="yy">鼠标的位置Y</param>
 	/// <returns>当前图标能不能操作</returns>
-	internal bool deskLostFock(MouseButtons bu, int xx, int yy)
+	internal bool deskLostFocus(MouseButtons bu, int xx, int yy)
 	{
 		bool value=true;
 		this.matProj = this.device.GetTransform(TransformType.Projection);
@@ -1702,9 +1702,9 @@ public class Desktop
 			/*2.复制我的文档*/
 		try
 		{
-			if(myDoument!=null){
+			if(myDocument!=null){
 			lablePath = userLinkPath + @"我的文档.lnk";
-			createLink(this.myDoument, lablePath);
+			createLink(this.myDocument, lablePath);
 			}
 		}
 		catch (Exception ex)

@@ -236,7 +236,7 @@ public class GraphicsClass : DesktopWorld
 	private void OpenMenu(ContexMenus menu, int x, int y)
 	{
 		if (openMenu != null && openMenu != menu)
-			openMenu.getMemuFock();
+			openMenu.getMenuFocus();
 		openMenu = menu;
 		ShowMenu(menu, MouseButtons.Right, x, y);
 	}
@@ -278,7 +278,7 @@ public class GraphicsClass : DesktopWorld
 			foreach (Icon3d icon in all)
 			{
 				desk.iconList = new ArrayList(new object[] { icon });
-				if (!desk.deskLostFock(MouseButtons.Left, x, y))
+				if (!desk.deskLostFocus(MouseButtons.Left, x, y))
 				{
 					hit = icon;
 					break;
